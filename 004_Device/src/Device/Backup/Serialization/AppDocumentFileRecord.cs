@@ -1,0 +1,6 @@
+namespace ZALRELIN.Device.Backup.Serialization
+{
+    class AppDocumentFileRecord : FileMediaRecord
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using ZALRELIN.Device;
+
+namespace ZALRELIN.Device.Backup.Serialization
+{
+    class MsgAttachmentRecord : FileMediaRecord
+    {
+    }
+}
