@@ -4,7 +4,7 @@ using ZALRELIN.iTunesApp;
 
 namespace ZALRELIN.Common
 {
-    internal static class Loger
+    internal static partial class Loger
     {
         public static void WriteLine(string message, LogerLevel level)
         {

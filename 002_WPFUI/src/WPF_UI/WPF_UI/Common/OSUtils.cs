@@ -46,7 +46,7 @@ namespace ZALRELIN.Common
         /// <summary>
         /// Windows平台
         /// </summary>
-        private static bool IsWindows;
+        internal static bool IsWindows;
 
         [DllImport("kernel32", SetLastError = true)]
         private static extern bool GetVersionEx(ref OSVERSIONINFOEX osvi);

@@ -57,7 +57,7 @@ namespace ZALRELIN.Device.iTunesRepair
             string storedir=GetiTunesAPPPathDir();
             if (!string.IsNullOrEmpty(storedir))
             {
-                if (OSUtils.OSVersion == FriendlyOSVersion.Windows10 && storedir.Contains("AppleInc.iTunes"))
+                if (OSUtils.OSVersion == FriendlyOSVersion.Win10 && storedir.Contains("AppleInc.iTunes"))
                 {
                     store = true;
                 }
@@ -120,7 +120,7 @@ namespace ZALRELIN.Device.iTunesRepair
         private string GetiTunesAppPathFromRegisteredApplications()
         {
             string a = string.Empty;
-            if (OSUtils.OSVersion == FriendlyOSVersion.Windows10)
+            if (OSUtils.OSVersion == FriendlyOSVersion.Win10)
             {
                 string dir = GetWin10iTunesAppDirName();
                 if (!string.IsNullOrEmpty(dir))
@@ -138,7 +138,7 @@ namespace ZALRELIN.Device.iTunesRepair
         private string GetWin10iTunesAppDirName()
         {
             string dir = string.Empty;
-            if (OSUtils.OSVersion == FriendlyOSVersion.Windows10)
+            if (OSUtils.OSVersion == FriendlyOSVersion.Win10)
             {
                 string values = string.Empty;
                 string regpath = @"Software\RegisteredApplications";

@@ -30,7 +30,7 @@ namespace ZALRELIN.Device.iTunesRepair
             Loger.WriteLine("iTunes install path is: "+storedir, LogLevel.Info | LogLevel.ToFile);
             base.OnProgress(20);
             Sleep(100);
-            if (OSUtils.OSVersion == FriendlyOSVersion.Windows10 && storedir.Contains("AppleInc.iTunes"))
+            if (OSUtils.OSVersion == FriendlyOSVersion.Win10 && storedir.Contains("AppleInc.iTunes"))
             {
                 GetiTunesAppComponets(storedir);
                 store = true;
@@ -79,7 +79,7 @@ namespace ZALRELIN.Device.iTunesRepair
             bool isMix = true;
             try
             {
-                if (OSUtils.OSVersion == FriendlyOSVersion.Windows10)
+                if (OSUtils.OSVersion == FriendlyOSVersion.Win10)
                 {
                     string pathfromhkey_current_user = GetiTunesHKEY_CURRENT_USERPath();
                     if (!string.IsNullOrEmpty(pathfromhkey_current_user))
@@ -158,7 +158,7 @@ namespace ZALRELIN.Device.iTunesRepair
         private string GetiTunesAppPathFromRegisteredApplications()
         {
             string a = string.Empty;
-            if (OSUtils.OSVersion == FriendlyOSVersion.Windows10)
+            if (OSUtils.OSVersion == FriendlyOSVersion.Win10)
             {
                 string dir = GetWin10iTunesAppDirName();
                 if (!string.IsNullOrEmpty(dir))
@@ -176,7 +176,7 @@ namespace ZALRELIN.Device.iTunesRepair
         private string GetWin10iTunesAppDirName()
         {
             string dir=string.Empty;
-            if (OSUtils.OSVersion == FriendlyOSVersion.Windows10)
+            if (OSUtils.OSVersion == FriendlyOSVersion.Win10)
             {
                 string values=string.Empty;
                 string regpath = @"Software\RegisteredApplications";
