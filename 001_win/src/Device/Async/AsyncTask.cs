@@ -16,7 +16,9 @@ namespace ZALRELIN.Device
     public enum TaskStep
     {
         DownloadiTunes,
-        DecompressiTunes
+        DecompressiTunes,
+        Normal,
+        Finised
     }
 
     public class SyncCompletedEventArgs : EventArgs

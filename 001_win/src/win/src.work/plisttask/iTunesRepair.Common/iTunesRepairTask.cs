@@ -58,6 +58,7 @@ namespace ZALRELIN.Device.iTunesRepair
         {
             Init();
             InitRepairDrivers(kind);
+            GetRepairStep();
         }
 
         public override void Cancel()
