@@ -124,6 +124,15 @@ namespace DrFone.Tests
         }
 
         [Fact]
+        public void RepairiTunesConnect_ReinstallsiTunes_ForAnAppleDeviceInAProblemState()
+        {
+            WritePlist("package");
+            iTunesConnectTests.SetDevNodes(iTunesConnectTests.Apple + " DeviceNotThere");
+            Assert.True(new iTunesRepairManager().RepairiTunesConnect(null, null).WaitDone());
+            Assert.Equal(6, InstalledMsis().Length);
+        }
+
+        [Fact]
         public void Repair_FailsWithTheDownloadOrExtractionErrorCode()
         {
             WritePlist("missing");
