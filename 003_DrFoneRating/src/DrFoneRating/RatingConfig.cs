@@ -18,6 +18,7 @@ namespace DrFone.OnlineRating
         private const string OnlineRatingSec = "OnlineRating";
         private const string HasRatedKey = "HasRated";
         private const string HasSelectNoShowAgainKey = "HasSelectNoShowAgain";
+        private const string OperationStatusKey = "OperationStatus";
         internal static string RatingIniFileKey;
         private OperateResult result;
 
@@ -78,8 +79,15 @@ namespace DrFone.OnlineRating
 
         internal int OperationStatus
         {
-            get;
-            set;
+            get
+            {
+                int status;
+                return int.TryParse(instance.ReadValue(OnlineRatingSec, OperationStatusKey, "0"), out status) ? status : 0;
+            }
+            set
+            {
+                instance.WriteValue(OnlineRatingSec, OperationStatusKey, value.ToString());
+            }
         }
         internal bool HasRated
         {

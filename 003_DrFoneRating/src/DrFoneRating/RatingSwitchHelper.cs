@@ -30,11 +30,17 @@ namespace DrFone.OnlineRating
 
         public void Start()
         {
+            if (isDownloading)
+            {
+                return;
+            }
+            isDownloading = true;
+            ThreadPool.QueueUserWorkItem(Do);
         }
 
         private void Do(object o)
         {
-            StarInfo = new Dictionary<int, StarItem>();
+            Dictionary<int, StarItem> starInfo = new Dictionary<int, StarItem>();
             ResponseData data = new ResponseData();
 
             try
@@ -58,12 +64,13 @@ namespace DrFone.OnlineRating
             {
                 foreach (var t in data.data)
                 {
-                    if (!StarInfo.ContainsKey(t.old_value))
+                    if (!starInfo.ContainsKey(t.old_value))
                     {
-                        StarInfo.Add(t.old_value, t);
+                        starInfo.Add(t.old_value, t);
                     }
                 }
             }
+            StarInfo = starInfo;
             Trace.WriteLine("<RatingSwitchHelper> end get.");
         }
 

@@ -24,6 +24,10 @@ namespace DrFone.OnlineRating
 
         public static void ShowRatingForm(IWin32Window owner, bool isPurchased)
         {
+            using (StarRatingGuideForm form = new StarRatingGuideForm(isPurchased))
+            {
+                form.ShowDialog(owner);
+            }
         }      
     }
 }
