@@ -1,5 +1,4 @@
 using ZALRELIN.Device;
-using ZALRELIN.Device.Base.Zip;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device.Base.Utility;
 using ZALRELIN.Device.Backup.Serialization;

@@ -78,6 +78,7 @@ namespace ZALRELIN.Device
         private int started;
         private volatile bool cancelled;
         private volatile bool done;
+        private Thread runThread;
         private AsyncTask parent;
         private double parentBase, parentShare;
         private IAsyncTask currentChild;
@@ -107,7 +108,7 @@ namespace ZALRELIN.Device
 
         protected virtual bool OnWork(object userstate)
         {
-            return true;
+            return DoWork(userstate);
         }
 
         /// <summary>Starts the work on a worker thread; a second call does nothing.</summary>
@@ -124,12 +125,14 @@ namespace ZALRELIN.Device
         public bool WaitDone()
         {
             Start();
-            doneEvent.WaitOne();
+            if (!done || runThread != Thread.CurrentThread)
+                doneEvent.WaitOne();
             return Result == SyncResult.Success;
         }
 
         private void Run()
         {
+            runThread = Thread.CurrentThread;
             bool ok = false;
             try
             {
@@ -145,7 +148,7 @@ namespace ZALRELIN.Device
             if (ok)
                 OnProgress(100);
             done = true;
-            doneEvent.Set();
+            // The handler runs before the waiters are released, so that what it does is seen by them.
             if (completed != null)
             {
                 try
@@ -157,6 +160,7 @@ namespace ZALRELIN.Device
                     Loger.WriteLine("Completed handler failed: ", ex);
                 }
             }
+            doneEvent.Set();
         }
 
         public virtual void Cancel()

@@ -19,6 +19,12 @@ namespace ZALRELIN.Serialization
             return new NSPropertyList(PropertyListParser.Parse(stream));
         }
 
+        /// <summary>The root object, for readers that map it to their own types.</summary>
+        internal NSObject Root
+        {
+            get { return root; }
+        }
+
         /// <summary>The root dictionary; empty when the root is not a dictionary.</summary>
         public NSDictionary ContentDict
         {

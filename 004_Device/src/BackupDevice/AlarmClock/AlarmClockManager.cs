@@ -1,7 +1,6 @@
 using System;
 using ZALRELIN.Device.Backup.Serialization;
 using ZALRELIN.Device.Base;
-using ZALRELIN.Device.Utilities;
 
 namespace ZALRELIN.Device.Backup
 {

@@ -30,7 +30,7 @@ namespace ZALRELIN.Device.Backup
 
         void InitArchive(string path, BackupRestoreMode mode)
         {
-            this.archive = new ArchiveInfo(path, mode == BackupRestoreMode.Backup ? FileAccess.ReadWrite : FileAccess.Read, this.password, ArchiveOptions.None);
+            this.archive = new ArchiveInfo(path, mode == BackupRestoreMode.Backup ? FileAccess.ReadWrite : FileAccess.Read, this.password);
         }
 
         protected override void Dispose(bool disposing)

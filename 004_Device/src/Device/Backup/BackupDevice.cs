@@ -1,31 +1,19 @@
 using System;
 using System.Drawing;
 using System.Xml.Serialization;
-using BackupTools;
 using ZALRELIN.Device;
-using WUL.Win32.Backup.Restore;
-using WUL.Media;
 using WUL.Zip;
-using WUL.Win32;
-using WUL.Common;
-using ZALRELIN.Device.Async;
 using ZALRELIN.Device.Connection;
 using ZALRELIN.Device.Base;
-using ZALRELIN.Device.Backup.Database;
-using ZALRELIN.Device.Backup.Common;
 using ZALRELIN.Device.Backup.Archive;
 
 
 namespace ZALRELIN.Device.Backup
 {
     using ZALRELIN.Device.Backup.Serialization;
-    using ZALRELIN.Device.Base.Media;
     using ZALRELIN.Device.Backup;
-    using ZALRELIN.Device.Backup.Database;
     using ZALRELIN.Device.Backup.Archive;
-    using ZALRELIN.Device.Backup.Common;
     using ZALRELIN.Device.Base;
-    using ZALRELIN.Device.Async;
     using ZALRELIN.Device.Base.Utility;
     using System.Drawing;
 
@@ -33,7 +21,7 @@ namespace ZALRELIN.Device.Backup
     {
         private Connection connection;
         private DeviceInfo deviceInfo;
-        private Statistics statistics;
+        private BackupStatistics statistics;
         private StorageSpaceInfos storageSpaceInfos;
         private FileManager fileManager;
 
@@ -68,7 +56,7 @@ namespace ZALRELIN.Device.Backup
 
         public BackupDevice(ArchiveInfo archiveInfo, BackupRestoreMode mode)
         {
-            this.connection = new Connection(archiveInfo, mode);
+            this.connection = new Connection(this, archiveInfo, mode);
         }
         ~BackupDevice()
         {
@@ -159,7 +147,7 @@ namespace ZALRELIN.Device.Backup
         {
             get
             {
-                if (this.statistics == null) this.statistics = new Statistics(this);
+                if (this.statistics == null) this.statistics = new BackupStatistics(this);
                 return this.statistics;
             }
         }

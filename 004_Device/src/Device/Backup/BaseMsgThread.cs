@@ -1,17 +1,12 @@
 using System;
-using WUL.Win32.Backup;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Backup.Serialization;
-using ZALRELIN.Device.Backup.Common;
-using ZALRELIN.Device.Backup.Database;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device.Base.Utility;
 
 namespace ZALRELIN.Device.Backup
 {
     using ZALRELIN.Device.Backup.Serialization;
-    using Device.Backup.Database;
-    using Device.Backup.Common;
     using Device.Backup;
 
     class BaseMsgThread<T> : DataItem<T>, IMsgThread where T : MsgThreadRecord, new()

@@ -2,6 +2,7 @@ using System;
 
 using ZALRELIN.Device.Backup.Serialization;
 using ZALRELIN.Device.Base.Utility;
+using ZALRELIN.Device.Base;
 
 namespace ZALRELIN.Device.Backup
 {

@@ -21,9 +21,10 @@ namespace ZALRELIN.Device.Backup
             base.Dispose(disposing);
         }
 
-        public Connection(ArchiveInfo archiveInfo, BackupRestoreMode mode)
+        public Connection(BackupDevice device, ArchiveInfo archiveInfo, BackupRestoreMode mode)
             : base(new BackupBaseInfo(archiveInfo, mode), ConnectionModeFromBackupRestore(mode))
         {
+            this.device = device;
             this.mode = mode;
         }
 

@@ -168,7 +168,7 @@ namespace ZALRELIN.Device.Backup
         public IVoicemail Add(string fileName, string number, DateTime time, double duration, VoicemailState state)
         {
             fileName = UnixPath.CombineExtension((++this.maxId).ToString(), UnixPath.GetExtensionWithoutDot(fileName));
-            string fullFilename = System.IO.UnixPath.Combine(owner.Device.StorageInfos.Card.RootPath, "Voicemails", fileName);
+            string fullFilename = UnixPath.Combine(owner.Device.StorageInfos.Card.RootPath, "Voicemails", fileName);
             Voicemail voicemail = new Voicemail(owner, fullFilename, number, time, duration, state);
             voicemail.Id = (++this.maxId);
             this.Add(voicemail);

@@ -61,11 +61,11 @@ namespace ZALRELIN.Device.Backup.Serialization
             }
             if (!string.IsNullOrEmpty(FileName))
             {
-                this.Path = System.IO.UnixPath.Combine("Documents", accdir, folder, havechat, FileName);
+                this.Path = UnixPath.Combine("Documents", accdir, folder, havechat, FileName);
             }
             if (!string.IsNullOrEmpty(thumbpath))
             {
-                this.PreviewPath = System.IO.UnixPath.Combine("Documents", accdir, folder, havechat, thumbpath);
+                this.PreviewPath = UnixPath.Combine("Documents", accdir, folder, havechat, thumbpath);
             }
         }
 
@@ -76,9 +76,9 @@ namespace ZALRELIN.Device.Backup.Serialization
         {
             if (!String.IsNullOrEmpty(filepath))
             {
-                this.FileName = System.IO.UnixPath.GetFileName(filepath);
-                this.LocalPath = System.IO.UnixPath.ReplaceFileNameInvalidChars(filepath, ' ');
-                this.Extension = System.IO.UnixPath.GetExtension(this.LocalPath).TrimStart(new char[] { '.' });
+                this.FileName = UnixPath.GetFileName(filepath);
+                this.LocalPath = UnixPath.ReplaceFileNameInvalidChars(filepath, ' ');
+                this.Extension = UnixPath.GetExtension(this.LocalPath).TrimStart(new char[] { '.' });
 
                 if (File.Exists(this.LocalPath))
                 {
@@ -89,7 +89,7 @@ namespace ZALRELIN.Device.Backup.Serialization
 
             if (!String.IsNullOrEmpty(thumbpath))
             {
-                this.LocalThumb = System.IO.UnixPath.ReplaceFileNameInvalidChars(thumbpath, ' ');
+                this.LocalThumb = UnixPath.ReplaceFileNameInvalidChars(thumbpath, ' ');
             }
             this.GetAttachmentInfo(accdir, chatid, localid, msgtype, this.Extension);
         }

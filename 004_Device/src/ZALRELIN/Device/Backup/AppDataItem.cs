@@ -1,15 +1,10 @@
 using System.IO;
 using System.Xml.Serialization;
-using BackupTools;
-using WUL.Win32;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Backup.Serialization;
-using WUL.Win32.Utility;
 using ZALRELIN.Device.Backup;
 using ZALRELIN.Device.Backup.Archive;
-using ZALRELIN.Device.Backup.Database;
-using SDK.MobileService;
 
 namespace ZALRELIN.Device.Backup
 {

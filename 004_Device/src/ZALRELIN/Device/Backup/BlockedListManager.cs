@@ -1,10 +1,6 @@
 using System;
-using WUL.Win32.Devices.Backup;
-using ZALRELIN.Device.Common;
 using ZALRELIN.Device.Connection;
 using ZALRELIN.Device.Backup.Serialization;
-using ZALRELIN.Device.Backup.Common;
-using ZALRELIN.Device.Backup.Database;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Backup;
@@ -12,11 +8,8 @@ using ZALRELIN.Device.Backup;
 namespace ZALRELIN.Device.Backup
 {
     using Serialization;
-    using Device.Backup.Database;
-    using Device.Backup.Common;
     using Device.Backup;
     using Device.Base;
-    using ZALRELIN.Device.Async;
 
     class BlockedListManager : IBlockedListManager
     {

@@ -1,21 +1,12 @@
 using System;
-using WUL.Win32.Backup;
-using WUL.Win32.Utility;
-using WUL.Win32.Imaging;
-using WUL.Common;
 using System.Xml.Serialization;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Backup.Serialization;
-using ZALRELIN.Device.Backup.Common;
-using ZALRELIN.Device.Backup.Database;
-using ZALRELIN.Device.Async;
 using ZALRELIN.Device.Base;
 
 namespace ZALRELIN.Device.Backup
 {
     using Serialization;
-    using Device.Backup.Database;
-    using Device.Backup.Common;
 
     class BookmarkManager : IBrowserMarkManager
     {

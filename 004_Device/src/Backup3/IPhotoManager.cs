@@ -1,0 +1,38 @@
+using System;
+using System.Drawing;
+
+namespace ZALRELIN.Device
+{
+    public interface IPhotoManager : IMobilePrepareSaveSync
+    {
+        IPhotoFolderList Folders { get; }
+    }
+
+    public interface IPhotoFolderList : IMobileList<IPhotoFolder>
+    {
+        IPhotoFolder CameraFolder { get; }
+    }
+
+    public interface IPhotoFolder : IBaseFolder
+    {
+        IPhotoList Items { get; }
+        string Path { get; }
+    }
+
+    public interface IPhotoList : IMobileList<IPhoto>
+    {
+    }
+
+    public interface IPhoto : IObjectIdKeyDataItem, IFileMedia
+    {
+        PhotoOrientation Orientation { get; }
+        double Latitude { get; }
+        double Longitude { get; }
+        Size Resolution { get; }
+    }
+
+    public enum PhotoOrientation
+    {
+        Normal
+    }
+}

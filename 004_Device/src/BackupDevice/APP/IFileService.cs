@@ -1,0 +1,13 @@
+using System;
+
+namespace ZALRELIN.Device.Misc
+{
+    public interface IFileSystemInfo
+    {
+        string Name { get; }
+    }
+
+    public interface IFileService
+    {
+    }
+}

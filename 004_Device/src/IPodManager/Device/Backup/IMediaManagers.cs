@@ -1,0 +1,64 @@
+using System;
+using System.Drawing;
+
+namespace ZALRELIN.Device
+{
+    public interface IVideoManager : IMobilePrepareSaveSync
+    {
+        IVideoFolderList Folders { get; }
+    }
+
+    public interface IVideoFolderList : IMobileList<IVideoFolder>
+    {
+        IVideoFolder CameraFolder { get; }
+    }
+
+    public interface IVideoFolder : IBaseFolder
+    {
+        IVideoList Items { get; }
+        string Path { get; }
+    }
+
+    public interface IVideoList : IMobileList<IVideo>
+    {
+    }
+
+    public interface IVideo : IObjectIdKeyDataItem, IFileMedia, IPlayableMedia
+    {
+        Size Resolution { get; }
+    }
+
+    public interface IRingtoneManager : IMobilePrepareSaveSync
+    {
+        IRingtoneList Ringtones { get; }
+    }
+
+    public interface IRingtoneList : IMobileList<IRingtone>
+    {
+    }
+
+    public interface IRingtone : IObjectIdKeyDataItem, IFileMedia, IPlayableMedia
+    {
+        RingtoneType Type { get; }
+    }
+
+    public enum RingtoneType
+    {
+        Ringtone,
+        TextTone,
+        Alert
+    }
+
+    public interface IRecordingManager : IMobilePrepareSaveSync
+    {
+        IRecordingList Recordings { get; }
+    }
+
+    public interface IRecordingList : IMobileList<IRecordingMedia>
+    {
+    }
+
+    public interface IRecordingMedia : IObjectIdKeyDataItem, IFileMedia, IPlayableMedia
+    {
+    }
+}

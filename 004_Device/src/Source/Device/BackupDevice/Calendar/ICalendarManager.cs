@@ -1,0 +1,119 @@
+using System;
+
+namespace ZALRELIN.Device
+{
+    public interface ICalendarManager : IMobilePrepareSaveSync
+    {
+        ICalendarList Calendars { get; }
+        ICalendarEventList Events { get; }
+    }
+
+    public interface ICalendarList : IMobileList<ICalendar>
+    {
+    }
+
+    public interface ICalendar
+    {
+        int Id { get; }
+        string Title { get; }
+        string AccountName { get; }
+        string AccountType { get; }
+    }
+
+    public interface ICalendarEventList : IMobileList<ICalendarEvent>
+    {
+    }
+
+    public interface ICalendarEvent
+    {
+        int Id { get; }
+        int CalendarId { get; }
+        string CalendarName { get; }
+        string Title { get; }
+        string Place { get; }
+        string Description { get; }
+        bool AllDay { get; }
+        DateTime StartTime { get; }
+        DateTime EndTime { get; }
+        CalendarEventRepeatType Repeat { get; }
+        DateTime RepeatUntilTime { get; }
+        string AccountName { get; }
+        string AccountType { get; }
+        TimeSpan Duration { get; }
+        bool HasAlarm { get; }
+        CalendarEventTransparency IsTransparency { get; }
+        string Notes { get; }
+        CalendarEventStatus Status { get; }
+        CalendarEventVisibility Visibility { get; }
+        int OriginID { get; }
+        DateTime OriginDate { get; }
+        int RepeatCount { get; }
+        int Interval { get; }
+        CalendarEventInviteStatus InviteStatus { get; }
+        ICalendarReminderList Reminders { get; }
+        ICalendarAttendeeList Attendees { get; }
+        string SyncId { get; }
+        string TimeZone { get; }
+    }
+
+    public interface ICalendarReminderList : IMobileList<ICalendarReminderItem>
+    {
+        ICalendarReminderItem Find(int id);
+    }
+
+    public interface ICalendarReminderItem
+    {
+        int Id { get; }
+        long Minutes { get; }
+    }
+
+    public interface ICalendarAttendeeList : IMobileList<ICalendarAttendeeItem>
+    {
+        ICalendarAttendeeItem Find(int id);
+    }
+
+    public interface ICalendarAttendeeItem
+    {
+        int Id { get; }
+        string Name { get; }
+        string Email { get; }
+    }
+
+    public enum CalendarEventRepeatType
+    {
+        None,
+        Daily,
+        Weekly,
+        Monthly,
+        Yearly
+    }
+
+    public enum CalendarEventTransparency
+    {
+        Opaque,
+        Transparent
+    }
+
+    public enum CalendarEventStatus
+    {
+        Tentative,
+        Confirmed,
+        Canceled
+    }
+
+    public enum CalendarEventVisibility
+    {
+        Default,
+        Confidential,
+        Private,
+        Public
+    }
+
+    public enum CalendarEventInviteStatus
+    {
+        None,
+        Accepted,
+        Declined,
+        Tentative
+    }
+}
