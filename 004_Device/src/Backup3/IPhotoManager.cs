@@ -6,11 +6,13 @@ namespace ZALRELIN.Device
     public interface IPhotoManager : IMobilePrepareSaveSync
     {
         IPhotoFolderList Folders { get; }
+        IFavoriteFolders FavoriteFolders { get; }
     }
 
     public interface IPhotoFolderList : IMobileList<IPhotoFolder>
     {
         IPhotoFolder CameraFolder { get; }
+        IPhotoFolder Add(string path, MediaFolderCategory category);
     }
 
     public interface IPhotoFolder : IBaseFolder
@@ -21,6 +23,7 @@ namespace ZALRELIN.Device
 
     public interface IPhotoList : IMobileList<IPhoto>
     {
+        IPhoto Add(string destFileName);
     }
 
     public interface IPhoto : IObjectIdKeyDataItem, IFileMedia

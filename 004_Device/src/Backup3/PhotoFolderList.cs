@@ -13,6 +13,11 @@ namespace ZALRELIN.Device.Backup{
 		public PhotoFolderList(PhotoManager owner){
 			this.owner = owner;
 		}
+		protected override void OnAddItem(PhotoFolder item) {
+			base.OnAddItem(item);
+			if(item.Record.Id > maxId)
+				maxId = item.Record.Id;
+		}
 		#region IPhotoFolderList Members
 
 		public IPhotoFolder Add(string path, MediaFolderCategory category){

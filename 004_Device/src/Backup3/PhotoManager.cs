@@ -55,6 +55,8 @@ namespace ZALRELIN.Device.Backup{
 					photoFolder.AcceptChanges();
 					foreach(PhotoRecord photoInfo in photoFolderInfo.Items) {
 						Photo photo = new Photo(photoFolder, photoInfo);
+						if(photoInfo.Id > maxId)
+							maxId = photoInfo.Id;
 						photoFolder.Items.ListAdd(photo);
 						photo.AcceptChanges();
 					}
@@ -78,6 +80,10 @@ namespace ZALRELIN.Device.Backup{
 				this.folders.AcceptChanges();
 			}
 			return b;
+		}
+		protected override bool OnClear(AsyncTask task, object userState){
+			folders.ListClear();
+			return true;
 		}
 		#endregion
 		#region IPhotoManager Members

@@ -169,6 +169,8 @@ namespace ZALRELIN.Device.Backup{
 		public PlaylistItem(Playlist owner, PlaylistItemRecord record){
 			this.owner = owner;
 			this.Record = record;
+			if(record.Id > maxId)
+				maxId = (int)record.Id;
 		}
 		public PlaylistItem(Playlist owner, long mediaid){
 			this.owner = owner;
@@ -288,8 +290,8 @@ namespace ZALRELIN.Device.Backup{
             if (content != null) {
                 foreach (PlaylistRecord playlistRecord in content.Playlists) {
                     Playlist playlist = new Playlist(this, playlistRecord);
-                    if (playlist.Id > maxId)
-                        maxId = playlist.Id;
+                    if (playlistRecord.Id > maxId)
+                        maxId = (int)playlistRecord.Id;
                     base.ListAdd(playlist);
                     playlist.AcceptChanges();
                     foreach (PlaylistItemRecord playlistItemRecord in playlistRecord.Items) {
@@ -315,7 +317,7 @@ namespace ZALRELIN.Device.Backup{
 		#region IPlaylists Members
 
         IPlaylist IPlaylists.Find(object id) {
-            return Find((int)id);
+            return Find(Convert.ToInt32(id));
         }
         public Playlist Find(int id){
 			foreach(Playlist list in this){

@@ -21,6 +21,8 @@ namespace ZALRELIN.Device.Backup
             this.ListClear();
             if (content != null)
             {
+                this.owner.SetWeChatAccount(content.Account, content.PhoneNumber);
+                this.owner.Account.Name = content.AccountName;
                 foreach (var record in content.Threads)
                 {
                     WeChatThread thread = new WeChatThread(this.owner, record);
@@ -30,6 +32,12 @@ namespace ZALRELIN.Device.Backup
                         WeChatMsgItem msg = new WeChatMsgItem(thread, msgRecord);
                         thread.Items.ListAdd(msg);
                         msg.AcceptChanges();
+                        foreach (var attachmentRecord in msgRecord.Attachments)
+                        {
+                            WeChatAttachment attachment = new WeChatAttachment(msg, attachmentRecord);
+                            msg.Attachments.ListAdd(attachment);
+                            attachment.AcceptChanges();
+                        }
                     }
                     thread.AcceptChanges();
                 }
@@ -151,6 +159,11 @@ namespace ZALRELIN.Device.Backup
             item.Id = ++this.autoId;
             this.Add(item);
             return item;
+        }
+
+        protected override void OnAddItem(WeChatMsgItem item)
+        {
+            if (item.Id > this.autoId) this.autoId = item.Id;
         }
 
         public WeChatThread Owner
@@ -420,8 +433,9 @@ namespace ZALRELIN.Device.Backup
             this.owner = msgItem;
         }
         public WeChatAttachment(WeChatMsgItem msgItem, string title, string fileName, string mimeType, MediaType mediaType)
-            : this(msgItem)
+            : base(fileName)
         {
+            this.owner = msgItem;
             this.Record.Title = title;
             if (mediaType == MediaType.None)
             {
@@ -454,7 +468,7 @@ namespace ZALRELIN.Device.Backup
             IWeChatAttachment attachment = src as IWeChatAttachment;
             if (attachment != null)
             {
-                this.Record.PreviewPath = attachment.Path;
+                this.Record.Path = attachment.Path;
                 this.Record.PreviewPath = attachment.PreviewPath;
             }
         }

@@ -22,9 +22,9 @@ namespace ZALRELIN.Device.Backup
             AppContent content = new AppContent();
             AcceptChanges();
             content.Applications = GetRecords<AppRecord>();
-            owner.Device.FileManager.SavePList(AppsListName, content);
+            bool ret = owner.Device.FileManager.SavePList(AppsListName, content);
             this.syncState = SyncState.FullRead;
-            return true;
+            return ret;
         }
 
         protected override bool OnLoad(AsyncTask task, object userState)
@@ -36,6 +36,7 @@ namespace ZALRELIN.Device.Backup
                 foreach (AppRecord item in content.Applications)
                 {
                     AppItem newItem = new AppItem(owner, item);
+                    if (newItem.Id > maxId) maxId = newItem.Id;
                     ListAdd(newItem);
                     newItem.AcceptChanges();
                 }

@@ -10,6 +10,8 @@ namespace ZALRELIN.Device
 
     public interface IAppItemList : IMobileList<IDeviceAppItem>
     {
+        IDeviceAppItem Add(string fileName);
+        IDeviceAppItem Find(string packageName);
     }
 
     public interface IAppDataAppItem
@@ -36,6 +38,7 @@ namespace ZALRELIN.Device
 
     public interface IAppDataItemList : IMobileList<IAppDataItem>
     {
+        IAppDataItem Add(string directory, string fullName, StoreMedium storeMedium);
     }
 
     public interface IAppDataItem : IFileMedia

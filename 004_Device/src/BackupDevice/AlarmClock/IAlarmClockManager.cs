@@ -9,6 +9,7 @@ namespace ZALRELIN.Device
 
     public interface IAlarmClockList : IMobileList<IAlarmClock>
     {
+        IAlarmClock Add(string label, int hour, int minutes, AlarmRepeats repeats, bool snooze, bool vibrate);
     }
 
     public interface IAlarmClock

@@ -28,9 +28,9 @@ namespace ZALRELIN.Device.Backup
                 record.Documents = doc.Documents.GetRecords<AppDocumentFileRecord>();
             }
 
-            owner.Device.FileManager.SavePList(AppDocsListName, content);
+            bool ret = owner.Device.FileManager.SavePList(AppDocsListName, content);
             this.syncState = SyncState.FullRead;
-            return true;
+            return ret;
         }
 
         protected override bool OnLoad(ZALRELIN.Device.AsyncTask task, object userState)

@@ -9,6 +9,8 @@ namespace ZALRELIN.Device
 
     public interface IAppDocumentList : IMobileList<IAppDocumentItem>
     {
+        IAppDocumentItem Add(string appId, string appName, string sandboxName);
+        IAppDocumentItem Find(string appId);
     }
 
     public interface IAppDocumentItem
@@ -21,6 +23,7 @@ namespace ZALRELIN.Device
 
     public interface IAppDocumentFileList : IMobileList<IAppDocumentFile>
     {
+        IAppDocumentFile AddFile(string fileName);
     }
 
     public interface IAppDocumentFile : IFileMedia

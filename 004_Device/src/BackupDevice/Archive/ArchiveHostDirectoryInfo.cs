@@ -22,7 +22,7 @@ namespace ZALRELIN.Device.Backup.Archive
         public IArchiveDirectoryInfo[] GetDirectories(SearchOption searchOption)
         {
             List<IArchiveDirectoryInfo> list = new List<IArchiveDirectoryInfo>();
-            DirectoryInfo[] dirInfos = this.dirInfo.GetDirectories(string.Empty, searchOption);
+            DirectoryInfo[] dirInfos = this.dirInfo.GetDirectories("*", searchOption);
             foreach (DirectoryInfo dirInfo in dirInfos)
             {
                 list.Add(new ArchiveHostDirectoryInfo(dirInfo));
@@ -33,7 +33,7 @@ namespace ZALRELIN.Device.Backup.Archive
         public IArchiveFileInfo[] GetFiles(SearchOption searchOption)
         {
             List<IArchiveFileInfo> list = new List<IArchiveFileInfo>();
-            FileInfo[] fileInfos = this.dirInfo.GetFiles(string.Empty, searchOption);
+            FileInfo[] fileInfos = this.dirInfo.GetFiles("*", searchOption);
             foreach (FileInfo fileInfo in fileInfos)
             {
                 list.Add(new ArchiveHostFileInfo(fileInfo));

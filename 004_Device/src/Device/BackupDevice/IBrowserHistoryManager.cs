@@ -9,6 +9,7 @@ namespace ZALRELIN.Device
 
     public interface IBrowserHistoryList : IMobileList<IBrowserHistory>
     {
+        IBrowserHistory Add(string title, string url, DateTime visitTime);
     }
 
     public interface IBrowserHistory : IRenamableTitledObject

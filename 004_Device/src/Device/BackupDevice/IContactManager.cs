@@ -100,6 +100,7 @@ namespace ZALRELIN.Device
 
     public interface ICallItemList : IMobileList<ICallItem>
     {
+        ICallItem Add(string number, DateTime time, TimeSpan duration, CallType calltype);
     }
 
     public interface ICallItem

@@ -9,6 +9,7 @@ namespace ZALRELIN.Device
 
     public interface IVoicemailList : IMobileList<IVoicemail>
     {
+        IVoicemail Add(string fileName, string number, DateTime time, double duration, VoicemailState state);
     }
 
     public interface IVoicemail : IFileMedia, IPlayableMedia

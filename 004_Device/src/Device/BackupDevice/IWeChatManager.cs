@@ -18,6 +18,8 @@ namespace ZALRELIN.Device
 
     public interface IWeChatThreadList : IMsgThreadList
     {
+        IMsgThread Add(string[] numbers, DateTime lastTime);
+        IWeChatThread Find(string chatid);
     }
 
     public interface IWeChatThread : IMsgThread
@@ -28,6 +30,7 @@ namespace ZALRELIN.Device
 
     public interface IWeChatMsgItemList : IMsgItemList
     {
+        IWeChatMsgItem Add(MsgType type, string number, string body, DateTime time);
     }
 
     public interface IWeChatMsgItem : IMsgItem

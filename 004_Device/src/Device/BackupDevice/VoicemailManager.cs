@@ -157,6 +157,7 @@ namespace ZALRELIN.Device.Backup
                         Voicemail Voicemail = new Voicemail(owner, record);
                         ListAdd(Voicemail);
                         Voicemail.AcceptChanges();
+                        this.maxId = Math.Max(this.maxId, record.Id);
                     }
                 }
                 return true;
@@ -170,7 +171,7 @@ namespace ZALRELIN.Device.Backup
             fileName = UnixPath.CombineExtension((++this.maxId).ToString(), UnixPath.GetExtensionWithoutDot(fileName));
             string fullFilename = UnixPath.Combine(owner.Device.StorageInfos.Card.RootPath, "Voicemails", fileName);
             Voicemail voicemail = new Voicemail(owner, fullFilename, number, time, duration, state);
-            voicemail.Id = (++this.maxId);
+            voicemail.Id = this.maxId;
             this.Add(voicemail);
             return voicemail;
         }

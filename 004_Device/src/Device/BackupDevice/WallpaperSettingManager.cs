@@ -72,7 +72,7 @@ namespace ZALRELIN.Device.Backup
             }
             else
             {
-                saveFileName = PathUtils.ReplaceFileNameInvalidChars(fileName);
+                saveFileName = PathUtils.ReplacePathInvalidChars(fileName, '_');
             }
 
             Wallpaper photo = new Wallpaper(owner, saveFileName, category);

@@ -9,6 +9,7 @@ namespace ZALRELIN.Device
 
     public interface IReminderList : IMobileList<IReminder>
     {
+        IReminder Add(string title, DateTime dueTime);
     }
 
     public interface IReminder

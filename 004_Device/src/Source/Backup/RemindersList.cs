@@ -37,6 +37,8 @@ namespace ZALRELIN.Device.Backup
 				foreach(ReminderRecord rr in content.Reminders)
 				{
 					Reminder r = new Reminder(owner, rr);
+					if(r.Id > this.maxId)
+						this.maxId = r.Id;
 					this.ListAdd(r);
 					r.AcceptChanges();
 				}

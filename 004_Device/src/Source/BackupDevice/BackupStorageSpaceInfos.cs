@@ -16,9 +16,9 @@ namespace ZALRELIN.Device.Backup
         {
             this.device = device;
             this.memory = new StorageSpaceInfo(StoreMedium.Memory, "Phone");
-            this.card = new StorageSpaceInfo(StoreMedium.ExternalCard, "Card");
+            this.card = new StorageSpaceInfo(StoreMedium.Card, "Card");
             this.externalCard =
-                new StorageSpaceInfo(StoreMedium.Card, "ExternalCard");
+                new StorageSpaceInfo(StoreMedium.ExternalCard, "ExternalCard");
         }
 
         private void OnMousetedChanged()

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.Backup
     /// <summary>
     /// Mobile SoundSetting Manager
     /// </summary>
-    internal class SoundSettingManager : ISoundSetting
+    internal class SoundSettingManager : ISoundSetting, IMobileReadSync, IMobileWriteSync
     {
         #region construct members
 

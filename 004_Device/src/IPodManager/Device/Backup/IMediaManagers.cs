@@ -11,6 +11,7 @@ namespace ZALRELIN.Device
     public interface IVideoFolderList : IMobileList<IVideoFolder>
     {
         IVideoFolder CameraFolder { get; }
+        IVideoFolder Add(string path, MediaFolderCategory category);
     }
 
     public interface IVideoFolder : IBaseFolder
@@ -21,6 +22,7 @@ namespace ZALRELIN.Device
 
     public interface IVideoList : IMobileList<IVideo>
     {
+        IVideo Add(string destFileName);
     }
 
     public interface IVideo : IObjectIdKeyDataItem, IFileMedia, IPlayableMedia
@@ -35,6 +37,7 @@ namespace ZALRELIN.Device
 
     public interface IRingtoneList : IMobileList<IRingtone>
     {
+        IRingtone Add(string destFileName);
     }
 
     public interface IRingtone : IObjectIdKeyDataItem, IFileMedia, IPlayableMedia
@@ -56,6 +59,7 @@ namespace ZALRELIN.Device
 
     public interface IRecordingList : IMobileList<IRecordingMedia>
     {
+        IRecordingMedia Add(DateTime time, double duration, string filepath, string title, string devfilename);
     }
 
     public interface IRecordingMedia : IObjectIdKeyDataItem, IFileMedia, IPlayableMedia

@@ -77,6 +77,12 @@ namespace ZALRELIN.Device.Backup
             return succ;
         }
 
+        protected override bool OnClear(AsyncTask task, object userState)
+        {
+            recordings.ListClear();
+            return true;
+        }
+
         public BackupDevice Device { get { return device; } }
 
         public IRecordingList Recordings { get { return recordings; } }
@@ -121,6 +127,13 @@ namespace ZALRELIN.Device.Backup
             this.owner = owner;
         }
 
+        protected override void OnAddItem(RecordingMedia item)
+        {
+            base.OnAddItem(item);
+            if (item.Record.Id > maxId)
+                maxId = item.Record.Id;
+        }
+
         #region IRecordingList Members
 
         public IRecordingMedia Add(string destFileName)
@@ -146,8 +159,10 @@ namespace ZALRELIN.Device.Backup
             if (String.IsNullOrEmpty(UnixPath.GetDirectoryName(filepath)))
                 fullName = UnixPath.Combine(owner.Device.StorageInfos.Card.RootPath, UnixPath.Combine(recordingsFolder, PathUtils.ReplaceFileNameInvalidChars(filepath)));
             else
-                fullName = PathUtils.ReplaceFileNameInvalidChars(filepath);
+                fullName = PathUtils.ReplacePathInvalidChars(filepath, '_');
             RecordingMedia media = new RecordingMedia(this.owner, ++this.maxId, fullName, MediaCategoryType.Recording);
+            media.AddedTime = media.ModifiedTime = time;
+            media.Duration = duration;
             if (!String.IsNullOrEmpty(title))
                 media.Title = title;
             else if (!String.IsNullOrEmpty(devfilename))

@@ -78,6 +78,12 @@ namespace ZALRELIN.Device.Backup
             return succ;
         }
 
+        protected override bool OnClear(AsyncTask task, object userState)
+        {
+            ringtones.ListClear();
+            return true;
+        }
+
         public BackupDevice Device { get { return device; } }
 
         public IRingtoneList Ringtones { get { return ringtones; } }
@@ -122,6 +128,13 @@ namespace ZALRELIN.Device.Backup
             this.owner = owner;
         }
 
+        protected override void OnAddItem(Ringtone item)
+        {
+            base.OnAddItem(item);
+            if (item.Record.Id > maxId)
+                maxId = item.Record.Id;
+        }
+
         #region IRingtoneList Members
 
         public IRingtone Add(string destFileName)
@@ -136,7 +149,7 @@ namespace ZALRELIN.Device.Backup
             if (String.IsNullOrEmpty(UnixPath.GetDirectoryName(destFileName)))
                 fullName = UnixPath.Combine(owner.Device.StorageInfos.Card.RootPath, UnixPath.Combine(ringTonesFolder, PathUtils.ReplaceFileNameInvalidChars(destFileName)));
             else
-                fullName = PathUtils.ReplaceFileNameInvalidChars(destFileName);
+                fullName = PathUtils.ReplacePathInvalidChars(destFileName, '_');
 
             Ringtone media = new Ringtone(this.owner, ++maxId, fullName, MediaCategoryType.Ringtone);
             Add(media);

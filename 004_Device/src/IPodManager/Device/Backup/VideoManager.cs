@@ -151,6 +151,13 @@ namespace ZALRELIN.Device.Backup
             this.owner = owner;
         }
 
+        protected override void OnAddItem(VideoFolder item)
+        {
+            base.OnAddItem(item);
+            if (item.Record.Id > maxId)
+                maxId = item.Record.Id;
+        }
+
         #region IVideoFolderList Members
 
         public IVideoFolder Add(string path, MediaFolderCategory category)
@@ -296,6 +303,13 @@ namespace ZALRELIN.Device.Backup
         public VideoList(VideoFolder folder)
         {
             this.folder = folder;
+        }
+
+        protected override void OnAddItem(Video item)
+        {
+            base.OnAddItem(item);
+            if (item.Record.Id > maxId)
+                maxId = item.Record.Id;
         }
 
         public IVideo Add(string destFileName)

@@ -9,7 +9,7 @@ namespace ZALRELIN.Device.Backup
     /// <summary>
     /// implementation of one mobile's statistics
     /// </summary>
-    internal class BackupStatistics : IDataStatistics2
+    internal class BackupStatistics : IDataStatistics2, IMobileReadSync, IMobileWriteSync
     {
         private const string StatisticsPListFileName = "Statistics.list";
         internal BackupStatistics(BackupDevice device)
@@ -100,6 +100,7 @@ namespace ZALRELIN.Device.Backup
             {
                 records.Add(new StatRecord(item));
             }
+            content.Stats = records.ToArray();
             return device.FileManager.SavePList(StatisticsPListFileName, content);
         }
 

@@ -99,6 +99,7 @@ namespace ZALRELIN.Device.Backup
                     foreach (var record in content.BlockedList)
                     {
                         BlockedCallItem number = new BlockedCallItem(owner, record);
+                        if (number.Id > maxId) maxId = number.Id;
                         this.ListAdd(number);
                         number.AcceptChanges();
                     }

@@ -9,6 +9,7 @@ namespace ZALRELIN.Device
 
     public interface IBlockedCallList : IMobileList<IBlockedCallItem>
     {
+        IBlockedCallItem Add(string number, string unCanonNumber);
     }
 
     public interface IBlockedCallItem
@@ -25,6 +26,7 @@ namespace ZALRELIN.Device
 
     public interface IBookmarkList : IMobileList<IBookmark>
     {
+        IBookmark Add(string title, string url, int parentid, BookmarkType type);
     }
 
     public interface IBookmark

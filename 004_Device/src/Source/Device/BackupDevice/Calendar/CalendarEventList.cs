@@ -37,6 +37,7 @@ namespace ZALRELIN.Device.Backup
 					CalendarEvent item = new CalendarEvent(this.owner, calendarEvent);
 					this.ListAdd(item);
 					item.AcceptChanges();
+					this.maxId = System.Math.Max(this.maxId, calendarEvent.Id);
 				}
 			}
 			return true;

@@ -37,6 +37,7 @@ namespace ZALRELIN.Device.Backup
 					Calendar item = new Calendar(this.owner, calendar);
 					this.ListAdd(item);
 					item.AcceptChanges();
+					this.maxId = System.Math.Max(this.maxId, calendar.Id);
 				}
 			}
 			return true;

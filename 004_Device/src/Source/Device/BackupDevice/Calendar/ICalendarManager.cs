@@ -2,7 +2,7 @@ using System;
 
 namespace ZALRELIN.Device
 {
-    public interface ICalendarManager : IMobilePrepareSaveSync
+    public interface ICalendarManager : IMobilePrepareSaveSync, IMobileWriteSync
     {
         ICalendarList Calendars { get; }
         ICalendarEventList Events { get; }
@@ -10,6 +10,7 @@ namespace ZALRELIN.Device
 
     public interface ICalendarList : IMobileList<ICalendar>
     {
+        ICalendar Add();
     }
 
     public interface ICalendar
@@ -22,6 +23,7 @@ namespace ZALRELIN.Device
 
     public interface ICalendarEventList : IMobileList<ICalendarEvent>
     {
+        ICalendarEvent Add();
     }
 
     public interface ICalendarEvent
@@ -58,6 +60,7 @@ namespace ZALRELIN.Device
 
     public interface ICalendarReminderList : IMobileList<ICalendarReminderItem>
     {
+        ICalendarReminderItem Add(long minutes);
         ICalendarReminderItem Find(int id);
     }
 
@@ -69,6 +72,7 @@ namespace ZALRELIN.Device
 
     public interface ICalendarAttendeeList : IMobileList<ICalendarAttendeeItem>
     {
+        ICalendarAttendeeItem Add(string name, string email);
         ICalendarAttendeeItem Find(int id);
     }
 

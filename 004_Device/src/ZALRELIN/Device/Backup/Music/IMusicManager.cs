@@ -10,6 +10,7 @@ namespace ZALRELIN.Device
 
     public interface IAudioList : IMobileList<IAudio>
     {
+        IAudio Add(string destFileName);
     }
 
     public interface IAudio : IObjectIdKeyDataItem, IFileMedia, IPlayableMedia
@@ -23,6 +24,7 @@ namespace ZALRELIN.Device
     public interface IPlaylists : IMobileList<IPlaylist>
     {
         IPlaylist Find(object id);
+        IPlaylist Add(string name);
     }
 
     public interface IPlaylist : IObjectIdKeyDataItem

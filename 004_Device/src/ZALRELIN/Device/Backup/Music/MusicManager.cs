@@ -61,6 +61,11 @@ namespace ZALRELIN.Device.Backup {
             return ret;
         }
 
+        protected override bool OnClear(AsyncTask task, object userState) {
+            this.musicList.ListClear();
+            return true;
+        }
+
         #region IMusicManager 成员
 
         public BackupDevice Device {

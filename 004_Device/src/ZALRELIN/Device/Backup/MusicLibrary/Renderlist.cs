@@ -10,6 +10,11 @@ namespace ZALRELIN.Device.Backup {
 
         private long maxId = 0;
 
+        protected override void OnAddItem(Music item) {
+            base.OnAddItem(item);
+            if(item.Record.Id > maxId)
+                maxId = item.Record.Id;
+        }
 
         public IAudio Add(String destFileName) {
             return Add(destFileName, MediaCategoryType.Music);
