@@ -6,6 +6,7 @@ using ZALRELIN.Device.Backup;
 using ZALRELIN.Device.Backup.Archive;
 using ZALRELIN.Device.Base;
 using Xunit;
+using static DrFone.Tests.MediaKindsTests;
 
 namespace DrFone.Tests
 {
@@ -16,50 +17,6 @@ namespace DrFone.Tests
         static readonly byte[] SaveGame = Enumerable.Range(0, 300).Select(i => (byte)(i + 1)).ToArray();
         static readonly byte[] Photo = Enumerable.Range(0, 900).Select(i => (byte)(i * 5)).ToArray();
         static readonly DateTime ChatTime = new DateTime(2024, 2, 3, 4, 5, 6, DateTimeKind.Local);
-
-        /// <summary>Backs up what fill adds to a new archive, then hands the archive opened for restore to check.</summary>
-        static string RoundTrip(Action<IMobileDevice> fill, Action<IMobileDevice> check)
-        {
-            string path = BackupDeviceTests.NewArchivePath();
-            using (BackupDevice device = new BackupDevice(path, null, BackupRestoreMode.Backup))
-            {
-                Assert.True(device.Connect());
-                fill(device);
-                device.DisConnect();
-            }
-            using (BackupDevice device = new BackupDevice(path, null, BackupRestoreMode.Restore))
-            {
-                Assert.True(device.Connect());
-                check(device);
-            }
-            return path;
-        }
-
-        static void Ok(IAsyncTask task)
-        {
-            Assert.True(task.WaitDone());
-        }
-
-        static void Put(IFileMedia media, byte[] data)
-        {
-            Ok(media.Put(new BackupDeviceTests.Bytes(data), null, null));
-        }
-
-        static void AssertFile(IFileMedia media, string path, byte[] data)
-        {
-            Assert.Equal(path, media.Path);
-            Assert.Equal(data.Length, media.Size);
-            using (MemoryStreamConsumer consumer = new MemoryStreamConsumer())
-            {
-                Ok(media.Get(consumer, null, null));
-                using (Stream s = consumer.OpenRead())
-                using (MemoryStream copy = new MemoryStream())
-                {
-                    s.CopyTo(copy);
-                    Assert.Equal(data, copy.ToArray());
-                }
-            }
-        }
 
         [Fact]
         public void AppsAndTheirDataRoundTrip()

@@ -86,7 +86,7 @@ namespace DrFone.Tests
             Assert.InRange((actual.ToUniversalTime() - expected.ToUniversalTime()).TotalSeconds, -0.5, 0.5);
         }
 
-        static byte[] Content(IFileMedia media)
+        internal static byte[] Content(IFileMedia media)
         {
             using (MemoryStreamConsumer consumer = new MemoryStreamConsumer())
             {

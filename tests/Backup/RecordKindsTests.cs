@@ -6,6 +6,7 @@ using ZALRELIN.Device.Backup;
 using ZALRELIN.Device.Backup.Archive;
 using ZALRELIN.Device.Backup.Serialization;
 using Xunit;
+using static DrFone.Tests.BackupDeviceTests;
 
 namespace DrFone.Tests
 {
@@ -51,20 +52,6 @@ namespace DrFone.Tests
         static void SameTime(DateTime expected, DateTime actual)
         {
             Assert.Equal(expected.ToUniversalTime(), actual.ToUniversalTime());
-        }
-
-        static byte[] Content(IFileMedia media)
-        {
-            using (MemoryStreamConsumer consumer = new MemoryStreamConsumer())
-            {
-                Done(media.Get(consumer, null, null));
-                using (Stream s = IFileProviderHelper.OpenRead(consumer))
-                using (MemoryStream copy = new MemoryStream())
-                {
-                    s.CopyTo(copy);
-                    return copy.ToArray();
-                }
-            }
         }
 
         [Fact]
