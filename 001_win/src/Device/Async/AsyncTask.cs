@@ -130,6 +130,13 @@ namespace ZALRELIN.Device
             return Result == SyncResult.Success;
         }
 
+        /// <summary>Runs the task on the calling thread, completed handler included, unless it was started.</summary>
+        internal void RunInline()
+        {
+            if (Interlocked.Exchange(ref started, 1) == 0)
+                Run();
+        }
+
         private void Run()
         {
             runThread = Thread.CurrentThread;
@@ -220,8 +227,7 @@ namespace ZALRELIN.Device
                     child.parent = this;
                     child.parentBase = Math.Min(stepIndex, Math.Max(StepCount, 1)) * size + size * stepDone;
                     child.parentShare = size * weight;
-                    if (Interlocked.Exchange(ref child.started, 1) == 0)
-                        child.Run();
+                    child.RunInline();
                 }
                 return task.WaitDone();
             }

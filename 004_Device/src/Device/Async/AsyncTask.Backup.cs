@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using ZALRELIN.Common;
 
 namespace ZALRELIN.Device
@@ -80,13 +79,6 @@ namespace ZALRELIN.Device
             Loger.WriteLine(string.Format("Step {0} ({1})", step, kind), LogLevel.Debug);
             if (kind == TaskStep.Finised)
                 OnProgress(100);
-        }
-
-        /// <summary>Runs the task on the calling thread, completed handler included, unless it was started.</summary>
-        internal void RunInline()
-        {
-            if (Interlocked.Exchange(ref started, 1) == 0)
-                Run();
         }
 
         private bool DoWork(object userstate)
