@@ -65,7 +65,7 @@ namespace DrFone.Tests
         }
 
         /// <summary>Runs body with the local time zone set to zone (times then differ from UTC).</summary>
-        static void InZone(string zone, Action body)
+        internal static void InZone(string zone, Action body)
         {
             string old = Environment.GetEnvironmentVariable("TZ");
             Environment.SetEnvironmentVariable("TZ", zone);

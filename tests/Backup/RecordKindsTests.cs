@@ -19,29 +19,7 @@ namespace DrFone.Tests
         /// <summary>fill runs on a new archive in Backup mode, check on it in Restore mode; local time is off UTC.</summary>
         static void RoundTrip(Action<BackupDevice> fill, Action<BackupDevice> check)
         {
-            string path = BackupDeviceTests.NewArchivePath();
-            string zone = Environment.GetEnvironmentVariable("TZ");
-            Environment.SetEnvironmentVariable("TZ", "America/New_York");
-            TimeZoneInfo.ClearCachedData();
-            try
-            {
-                using (BackupDevice device = new BackupDevice(path, null, BackupRestoreMode.Backup))
-                {
-                    Assert.True(device.Connect());
-                    fill(device);
-                    device.DisConnect();
-                }
-                using (BackupDevice device = new BackupDevice(path, null, BackupRestoreMode.Restore))
-                {
-                    Assert.True(device.Connect());
-                    check(device);
-                }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("TZ", zone);
-                TimeZoneInfo.ClearCachedData();
-            }
+            InZone("America/New_York", () => MediaKindsTests.RoundTrip(d => fill((BackupDevice)d), d => check((BackupDevice)d)));
         }
 
         static void Done(IAsyncTask task)
