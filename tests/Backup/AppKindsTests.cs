@@ -18,9 +18,20 @@ namespace DrFone.Tests
         static readonly byte[] Photo = Enumerable.Range(0, 900).Select(i => (byte)(i * 5)).ToArray();
         static readonly DateTime ChatTime = new DateTime(2024, 2, 3, 4, 5, 6, DateTimeKind.Local);
 
+        /// <summary>A package on disk, as the caller hands it in.</summary>
+        class LocalPackage : IFileProvider, ZALRELIN.Device.Misc.IFileSystemInfo
+        {
+            readonly string path;
+            public LocalPackage(string path) { this.path = path; }
+            public string Name { get { return Path.GetFileName(path); } }
+            public long Length { get { return new FileInfo(path).Length; } }
+            public Stream OpenRead() { return File.OpenRead(path); }
+        }
+
         [Fact]
         public void AppsAndTheirDataRoundTrip()
         {
+            string readerFile = Path.Combine(TestEnv.NewDir("packages"), "Reader.apk");
             RoundTrip(device =>
             {
                 IAppItemList apps = device.AppManager.Applications;
@@ -32,7 +43,10 @@ namespace DrFone.Tests
                 Ok(game.Put(new BackupDeviceTests.Bytes(Package), AppInstallMedia.Internal, AppInstallOptions.None, null, null));
                 Put(game.Appdatas.Add("Documents", "Card/AppDatas/com.example.game/Documents/save.dat", StoreMedium.Card), SaveGame);
                 Ok(((IMobileWriteSync)game.Appdatas).Save(null, null));
-                ((AppItem)apps.Add("Reader.apk")).PackageName = "com.example.reader";
+                AppItem reader = (AppItem)apps.Add("Reader.apk");
+                reader.PackageName = "com.example.reader";
+                File.WriteAllBytes(readerFile, Package);
+                Ok(reader.Put(new LocalPackage(readerFile), AppInstallMedia.Internal, AppInstallOptions.None, null, null));
                 Assert.Equal(new[] { 1, 2 }, apps.Cast<IDeviceAppItem>().Select(a => a.Id));
                 Ok(((IMobileWriteSync)apps).Save(null, null));
             }, device =>
@@ -53,6 +67,7 @@ namespace DrFone.Tests
                 AssertFile(data, "Card/AppDatas/com.example.game/Documents/save.dat", SaveGame);
                 Ok(((IMobileReadSync)manager.Applications.Find("com.example.reader").Appdatas).Load(null, null));
                 Assert.Equal(0, manager.Applications.Find("com.example.reader").Appdatas.Count);
+                Assert.True(((AppItemList)manager.Applications).IsInstalled(new LocalPackage(readerFile)));
 
                 // Ids go on after the loaded ones.
                 Assert.Equal(3, manager.Applications.Add("Chess.ipa").Id);

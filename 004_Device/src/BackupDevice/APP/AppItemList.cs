@@ -62,7 +62,7 @@ namespace ZALRELIN.Device.Backup
             {
                 string name = provider.Name;
                 if (!string.IsNullOrEmpty(name))
-                    return owner.Device.Archive.GetFileInfo(UnixPath.Combine(appsFolder, name)).Exists;
+                    return owner.Device.Archive.GetFileInfo(UnixPath.Combine(owner.Device.StorageInfos.Card.RootPath, UnixPath.Combine(appsFolder, PathUtils.ReplaceFileNameInvalidChars(name)))).Exists;
             }
             return false;
         }
