@@ -48,8 +48,7 @@ namespace ZALRELIN.Device.Backup
 
         public IDeviceAppItem Add(string fileName)
         {
-            fileName = PathUtils.ReplaceFileNameInvalidChars(UnixPath.GetFileName(fileName));
-            AppItem newitem = new AppItem(owner, UnixPath.Combine(owner.Device.StorageInfos.Card.RootPath, UnixPath.Combine(appsFolder, fileName)));
+            AppItem newitem = new AppItem(owner, PackagePath(fileName));
             this.Add(newitem);
             newitem.Id = ++maxId;
             return newitem;
@@ -62,9 +61,15 @@ namespace ZALRELIN.Device.Backup
             {
                 string name = provider.Name;
                 if (!string.IsNullOrEmpty(name))
-                    return owner.Device.Archive.GetFileInfo(UnixPath.Combine(owner.Device.StorageInfos.Card.RootPath, UnixPath.Combine(appsFolder, PathUtils.ReplaceFileNameInvalidChars(name)))).Exists;
+                    return owner.Device.Archive.GetFileInfo(PackagePath(name)).Exists;
             }
             return false;
+        }
+
+        private string PackagePath(string fileName)
+        {
+            fileName = PathUtils.ReplaceFileNameInvalidChars(UnixPath.GetFileName(fileName));
+            return UnixPath.Combine(owner.Device.StorageInfos.Card.RootPath, UnixPath.Combine(appsFolder, fileName));
         }
 
         public IDeviceAppItem Find(string packageName)
