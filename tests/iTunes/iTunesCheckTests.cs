@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Win32;
 using Xunit;
@@ -86,6 +87,20 @@ namespace DrFone.Tests
             Assert.Equal(iTunesErrorCode.BonjourError, results[iTunesCheckStep.Bonjour]);
             results.Remove(iTunesCheckStep.Bonjour);
             Assert.All(results.Values, e => Assert.Equal(iTunesErrorCode.Success, e));
+        }
+
+        [Fact]
+        public void StoreAppComponents_AreUninstalledByTheWholePackageName()
+        {
+            // The store-app branch runs on Windows 10 only (OSVersion is Unknown here), so its reader is called directly.
+            string package = "AppleInc.iTunes_12.10.1.4_x64__nzyj5cx40ttqa", dir = Path.Combine(TestEnv.NewDir("store"), package);
+            Directory.CreateDirectory(dir);
+            foreach (string f in new[] { "iTunes.exe", @"AMDS64\AppleMobileDeviceProcess.exe", "CoreFoundation.dll", @"VFS\ProgramFilesCommonX86\Apple\Apple Application Support\CoreFoundation.dll" })
+                File.Copy(typeof(iTunesRepairManager).Assembly.Location, Path.Combine(dir, f));
+            iTunesInfoTask info = new iTunesInfoTask(null, null);
+            typeof(iTunesInfoTask).GetMethod("GetiTunesAppComponets", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(info, new object[] { dir });
+            Assert.Equal(4, info.iTunesComponents.Length);
+            Assert.All(info.iTunesComponents, c => Assert.Equal(package, c.UninstallString));
         }
 
         [Fact]

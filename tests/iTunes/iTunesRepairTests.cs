@@ -9,6 +9,7 @@ using System.Threading;
 using Xunit;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device;
+using ZALRELIN.Device.Interop;
 using ZALRELIN.Device.iTunesRepair;
 
 namespace DrFone.Tests
@@ -100,6 +101,40 @@ namespace DrFone.Tests
             Assert.True(running.WaitForExit(5000));
             Assert.Equal(new[] { "AppleMobileDeviceSupport64.msi" }, InstalledMsis());
             Assert.True(File.Exists(Path.Combine(BaseConfig.MyAppDataPath, "iTunesRepair", "iTunes", "Bonjour64.msi")));
+
+            Process other = Process.Start("sleep", "60");
+            iTunesHelper.CloseProcess(other.Id);
+            Assert.True(other.WaitForExit(5000));
+        }
+
+        [Fact]
+        public void RepairiTunes_MixedVersions_UninstallsBeforeReinstalling()
+        {
+            WritePlist("package");
+            Assert.True(Run(done => new iTunesRepairManager().RepairiTunes(iTunesErrorCode.iTunesMixed | iTunesErrorCode.iTunesError, done, null)).WaitDone());
+            string log = TestEnv.ReadStubLog();
+            Assert.InRange(log.IndexOf("Remove-AppxPackage"), 0, log.IndexOf("msiexec.exe"));
+            Assert.Equal(6, InstalledMsis().Length);
+        }
+
+        [Fact]
+        public void Repair_ReadsTheVersionListOpenedElsewhere()
+        {
+            WritePlist("package");
+            using (new FileStream(plist, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.True(Run(done => new iTunesRepairManager().RepairiTunes(iTunesErrorCode.BonjourError, done, null)).WaitDone());
+            Assert.Equal(new[] { "Bonjour64.msi" }, InstalledMsis());
+        }
+
+        [Fact]
+        public void InstallerTask_FailsWithANonZeroErrorCode()
+        {
+            // Nobody started it: the wait runs it; still running when the wait ends; cannot be started.
+            Assert.Equal(3, IAsyncTaskHelper.WaitResultErrorCode(DriverInstallerUtils.InstallExeDriver(IntPtr.Zero, "sh", "-c \"exit 3\""), 5000));
+            Assert.NotEqual(0, IAsyncTaskHelper.WaitResultErrorCode(DriverInstallerUtils.InstallExeDriver(IntPtr.Zero, "sleep", "2"), 100));
+            IAsyncTask missing = DriverInstallerUtils.InstallExeDriver(IntPtr.Zero, Path.Combine(TestEnv.Root, "missing.exe"), "");
+            Assert.False(missing.WaitDone());
+            Assert.NotEqual(0, missing.ErrorCode);
         }
 
         [Fact]

@@ -52,13 +52,18 @@ namespace ZALRELIN.Device
     public static class IAsyncTaskHelper
     {
         /// <summary>
-        /// Waits up to timeout ms for the task to end and returns its error code.
+        /// Waits up to timeout ms for the task to end, starting it when nobody did, and returns its error code;
+        /// -1 when it has not ended by then.
         /// </summary>
         public static int WaitResultErrorCode(IAsyncTask task, int timeout)
         {
             AsyncTask at = task as AsyncTask;
             if (at != null)
-                at.doneEvent.WaitOne(timeout);
+            {
+                at.Start();
+                if (!at.doneEvent.WaitOne(timeout))
+                    return -1;
+            }
             else
                 task.WaitDone();
             return task.ErrorCode;
@@ -150,6 +155,8 @@ namespace ZALRELIN.Device
                 Loger.WriteLine(GetType().Name + " failed: ", ex);
                 if (string.IsNullOrEmpty(ErrorText))
                     ErrorText = ex.Message;
+                if (ErrorCode == 0)
+                    ErrorCode = -1;
             }
             Result = cancelled ? SyncResult.Cancelled : (ok ? SyncResult.Success : SyncResult.Failed);
             if (ok)

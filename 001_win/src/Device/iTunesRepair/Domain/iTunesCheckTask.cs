@@ -49,6 +49,7 @@ namespace ZALRELIN.Device.iTunesRepair
                     iTunesComponentsList.AddRange(iTask.iTunesComponents);
                 }
             }
+            this.StepCount = itunesType != iTunesType.iTunesApp ? 7 : 5;
 
             //checkiTunes
             IncStep();

@@ -29,7 +29,7 @@ namespace ZALRELIN.Device.iTunesRepair
                         if(!bCancel)
                             zipex.ExtractArchive(decompressdir);
                     }
-                    return true;
+                    return !bCancel;
                 }
             }
             catch (Exception ex)

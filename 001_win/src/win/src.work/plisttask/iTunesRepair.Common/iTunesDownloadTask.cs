@@ -96,7 +96,7 @@ namespace ZALRELIN.Device.iTunesRepair
             if (!string.IsNullOrEmpty(iTunesVersion) && File.Exists(filePath))
             {
       
-                using (FileStream fs = new FileStream(filePath, FileMode.Open))
+                using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
                     NSPropertyList plist = NSPropertyList.FromStream(fs);
                     NSDictionary dict = plist.ContentDict;

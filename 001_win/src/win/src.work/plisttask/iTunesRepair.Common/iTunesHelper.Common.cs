@@ -21,8 +21,15 @@ namespace ZALRELIN.Device.iTunesRepair
                 {
                     foreach (Process process in pp)
                     {
-                        if (process.ProcessName.Equals(processname, StringComparison.OrdinalIgnoreCase))
-                            DriverInstallerUtils.KillProcess(process.Id);
+                        try
+                        {
+                            if (process.ProcessName.Equals(processname, StringComparison.OrdinalIgnoreCase))
+                                DriverInstallerUtils.KillProcess(process.Id);
+                        }
+                        catch (Exception ex)
+                        {
+                            Loger.WriteLine("CloseProcess failed", ex);
+                        }
                     }
                 }
             }
@@ -45,7 +52,7 @@ namespace ZALRELIN.Device.iTunesRepair
                 {
                     if (process.Id == processid)
                     {
-                        process.Close();
+                        DriverInstallerUtils.KillProcess(processid);
                         return;
                     }
                 }

@@ -199,7 +199,7 @@ namespace ZALRELIN.Device.iTunesRepair
             if (((int)iTunesError & (int)iTunesErrorCode.iTunesError) == (int)iTunesErrorCode.iTunesError)    //主程序不存在或者 子规则掉失
             {
                 nStep++;
-                iTunesError = iTunesErrorCode.iTunesError | iTunesErrorCode.AppleMobileDeviceSupportError | iTunesErrorCode.BonjourError | iTunesErrorCode.AppleApplicationSupport32Error |
+                iTunesError |= iTunesErrorCode.iTunesError | iTunesErrorCode.AppleMobileDeviceSupportError | iTunesErrorCode.BonjourError | iTunesErrorCode.AppleApplicationSupport32Error |
                        iTunesErrorCode.AppleSoftwareUpdateError;
                 if (OSUtils.IsPlatformX64())
                     iTunesError |= iTunesErrorCode.AppleApplicationSupport64Error;
@@ -255,6 +255,7 @@ namespace ZALRELIN.Device.iTunesRepair
         {
             Loger.WriteLine("Start repair full iTunes.......", LogLevel.Both);
             ResetiTunesError();
+            GetRepairStep();
 
             StartRepair();
         }
@@ -466,6 +467,10 @@ namespace ZALRELIN.Device.iTunesRepair
                     Loger.WriteLine("Create new decompressed dir, because Delete old decompressed dir failed: " + UnZipFolder, ex);
    
                     UnZipFolder += "_tmp";
+                    if (Directory.Exists(UnZipFolder))
+                    {
+                        Directory.Delete(UnZipFolder, true);
+                    }
                     if (!Directory.Exists(UnZipFolder))
                     {
                         Directory.CreateDirectory(UnZipFolder);
