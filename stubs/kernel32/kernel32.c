@@ -4,7 +4,7 @@
 
 typedef struct {
     unsigned int dwOSVersionInfoSize, dwMajorVersion, dwMinorVersion, dwBuildNumber, dwPlatformId;
-    char szCSDVersion[128];
+    unsigned short szCSDVersion[128]; /* WCHAR: the wide (W) form */
     unsigned short wServicePackMajor, wServicePackMinor, wSuiteMask;
     unsigned char wProductType, wReserved;
 } OSVERSIONINFOEX;

@@ -14,7 +14,7 @@ namespace ZALRELIN.Common
     /// 平台：x86、amd64
     /// </summary>
     /// 
-    [StructLayout(LayoutKind.Sequential)]
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     struct OSVERSIONINFOEX
     {
         public uint dwOSVersionInfoSize;
@@ -48,7 +48,7 @@ namespace ZALRELIN.Common
         /// </summary>
         internal static bool IsWindows;
 
-        [DllImport("kernel32", SetLastError = true)]
+        [DllImport("kernel32", SetLastError = true, CharSet = CharSet.Unicode)]
         private static extern bool GetVersionEx(ref OSVERSIONINFOEX osvi);
 
         static OSUtils()
@@ -121,7 +121,7 @@ namespace ZALRELIN.Common
         #region API
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        private delegate int RtlGetVersion(out OSVERSIONINFOEX osInfo);
+        private delegate int RtlGetVersion(ref OSVERSIONINFOEX osInfo);
 
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern IntPtr LoadLibrary(string dllToLoad);
@@ -148,7 +148,7 @@ namespace ZALRELIN.Common
                     {
                         OSVERSIONINFOEX versionInfo = new OSVERSIONINFOEX();
                         versionInfo.dwOSVersionInfoSize = (uint)Marshal.SizeOf(versionInfo);
-                        if (femethod(out versionInfo) == 0) //Success--0
+                        if (femethod(ref versionInfo) == 0) //Success--0
                         {
                             osVersion = new OperatingSystem((PlatformID)versionInfo.dwPlatformId,
                                 new Version((int)versionInfo.dwMajorVersion, (int)versionInfo.dwMinorVersion,
@@ -179,7 +179,10 @@ namespace ZALRELIN.Common
             if (OSUtils.IsWindows)
             {
                 //XP及以上版本Environment.OSVersion.Version方法返回的数据不正确
-                GetOSVersionEx(out os);
+                if (!GetOSVersionEx(out os))
+                {
+                    os = System.Environment.OSVersion;
+                }
             }
 
             PlatformID pid = os.Platform;

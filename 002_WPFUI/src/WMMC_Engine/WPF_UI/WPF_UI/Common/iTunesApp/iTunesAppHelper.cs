@@ -134,6 +134,7 @@ namespace ZALRELIN.iTunesApp
         {
             Loger.WriteLine("Start Get iTunesApp Evn Path", LogerLevel.Error);
             string iTunesAppEvnPath = string.Empty;
+            bool copied = true;
             string strMobileResourcePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "TempiTunes");
             if (!Directory.Exists(strMobileResourcePath))
             {
@@ -155,7 +156,7 @@ namespace ZALRELIN.iTunesApp
 
                 if (!File.Exists(System.IO.Path.Combine(appSupportPath, "msvcp100.dll")))
                 {
-                    CopyiTunesAppDir(srcSystem32Path, appSupportPath);
+                    copied &= CopyiTunesAppDir(srcSystem32Path, appSupportPath);
                 }
                 if (!File.Exists(System.IO.Path.Combine(appSupportPath, "CoreFoundation.dll")))
                 {
@@ -175,7 +176,7 @@ namespace ZALRELIN.iTunesApp
                     string srcmobile = System.IO.Path.Combine(itunesAppPath, @"AMDS32");
                     if (Directory.Exists(srcmobile))
                     {
-                        CopyiTunesAppDir(srcmobile, appSupportPath);
+                        copied &= CopyiTunesAppDir(srcmobile, appSupportPath);
                     }
                     Loger.WriteLine("srcMobile path: " + srcmobile, LogerLevel.Error);
                 }
@@ -184,25 +185,25 @@ namespace ZALRELIN.iTunesApp
                 string destRourt = System.IO.Path.Combine(appSupportPath, "CFNetwork.resources");
                 if (!Directory.Exists(System.IO.Path.Combine(appSupportPath, "CFNetwork.resources")) && Directory.Exists(soursRourt))
                 {
-                    CopyiTunesAppDir(soursRourt, destRourt);
+                    copied &= CopyiTunesAppDir(soursRourt, destRourt);
                 }
                 string soursRourt2 = System.IO.Path.Combine(itunesAppPath, "Foundation.resources");
                 string destRourt2 = System.IO.Path.Combine(appSupportPath, "Foundation.resources");
                 if (!Directory.Exists(destRourt2) && Directory.Exists(soursRourt2))
                 {
-                    CopyiTunesAppDir(soursRourt2, destRourt2);
+                    copied &= CopyiTunesAppDir(soursRourt2, destRourt2);
                 }
                 string soursRourt3 = System.IO.Path.Combine(itunesAppPath, "CoreFoundation.resources");
                 string destRourt3 = System.IO.Path.Combine(appSupportPath, "CoreFoundation.resources");
                 if (!Directory.Exists(System.IO.Path.Combine(appSupportPath, "CoreFoundation.resources")) && Directory.Exists(soursRourt3))
                 {
-                    CopyiTunesAppDir(soursRourt3, destRourt3);
+                    copied &= CopyiTunesAppDir(soursRourt3, destRourt3);
                 }
 
 
 
 
-                if (!string.IsNullOrEmpty(appSupportPath) && Directory.Exists(appSupportPath))
+                if (copied && !string.IsNullOrEmpty(appSupportPath) && Directory.Exists(appSupportPath))
                 {
                     itunesServicePath = System.IO.Path.Combine(appSupportPath, "AppleMobileDeviceProcess.exe");
                     string strMobile = System.IO.Path.GetDirectoryName(destmobiledevicetem);
@@ -291,14 +292,16 @@ namespace ZALRELIN.iTunesApp
                 using (RegistryKey progkey = Registry.LocalMachine.OpenSubKey(regedit))
                 {
                     itunesdir = GetValueFromRegKey(progkey, containKey);
-                    progkey.Close();
+                    if (progkey != null)
+                        progkey.Close();
                 }
                 if (string.IsNullOrEmpty(itunesdir))
                 {
                     using (RegistryKey progkey = Registry.CurrentUser.OpenSubKey(regedit))
                     {
                         itunesdir = GetValueFromRegKey(progkey, containKey);
-                        progkey.Close();
+                        if (progkey != null)
+                            progkey.Close();
                     }
                 }
                 if (!string.IsNullOrEmpty(itunesdir))
@@ -408,7 +411,7 @@ namespace ZALRELIN.iTunesApp
                 string ResourcePath = System.IO.Path.GetDirectoryName(itunesService);
                 if (Directory.Exists(ResourcePath))
                 {
-                    CopyiTunesAppDir(ResourcePath, serviceStroagePath);
+                    ret &= CopyiTunesAppDir(ResourcePath, serviceStroagePath);
                 }
                 string[] files = System.IO.Directory.GetFiles(itunesdir, "*.dll", System.IO.SearchOption.TopDirectoryOnly);
                 if (files != null && files.Length > 0)
@@ -423,18 +426,18 @@ namespace ZALRELIN.iTunesApp
                 string srcMobile = System.IO.Path.Combine(itunesdir, @"VFS\SystemX64");
                 if (Directory.Exists(srcMobile))
                 {
-                    CopyiTunesAppDir(srcMobile, serviceStroagePath);
+                    ret &= CopyiTunesAppDir(srcMobile, serviceStroagePath);
                 }
             }
             mobileDevicePath = appSupportPath;
             if (!File.Exists(System.IO.Path.Combine(appSupportPath, "AppleMobileBackup_main.dll")))
             {
-                CopyiTunesAppDir(itunesMobile, mobileDevicePath);
+                ret &= CopyiTunesAppDir(itunesMobile, mobileDevicePath);
             }
 
             if (!File.Exists(System.IO.Path.Combine(appSupportPath, "CoreFoundation.dll")))
             {
-                CopyiTunesAppDir(itunesSupport, appSupportPath);
+                ret &= CopyiTunesAppDir(itunesSupport, appSupportPath);
 
             }
 
@@ -443,7 +446,7 @@ namespace ZALRELIN.iTunesApp
 
             if (!File.Exists(System.IO.Path.Combine(appSupportPath, "msvcp100.dll")))
             {
-                CopyiTunesAppDir(srcSystem32Path, appSupportPath);
+                ret &= CopyiTunesAppDir(srcSystem32Path, appSupportPath);
             }
             return ret;
 
