@@ -77,8 +77,11 @@ namespace DrFone.OnlineRating
                     Directory.CreateDirectory(dataDir);
                 }
 
-                int pid = 3360;
-                int.TryParse(Syromex.CBS.CustomizeClient.PID, out pid);
+                int pid;
+                if (!int.TryParse(Syromex.CBS.CustomizeClient.PID, out pid))
+                {
+                    pid = 3360;
+                }
                 Syromex.DrFone.Common.GATracker.GATracker.Init(googleTrackingID, string.Empty, "unlock", Application.ProductVersion, currentLan, pid, dataDir, Application.CompanyName, true);
             }
             catch (Exception ex)

@@ -19,7 +19,7 @@ namespace DrFone.OnlineRating
             }
             Trace.WriteLine("<RatingRecord> start prc ok... ");
             string path = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "DrFoneOnlineRating.exe");
-            Process.Start(path, RatingConfig.RatingIniFileKey);
+            Process.Start(path, RatingConfig.RatingIniFileKey)?.Dispose();
         }
 
         public static void ShowRatingForm(IWin32Window owner, bool isPurchased)

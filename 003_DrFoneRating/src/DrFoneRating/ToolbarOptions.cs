@@ -190,7 +190,7 @@ namespace DrFone.OnlineRating
 
         private void showOption_Click(object sender, EventArgs e)
         {
-            RatingConfig.GetInstance().HasSelectNoShowAgain = true;
+            RatingConfig.GetInstance().HasSelectNoShowAgain = this.optionCheckBox.Checked;
         }
 
         protected override void OnClosing(CancelEventArgs e)
