@@ -98,6 +98,7 @@ namespace ZALRELIN.Device.Backup
         public IMsgThread Add(string[] numbers, DateTime lastTime)
         {
             WeChatThread thread = new WeChatThread(this.owner);
+            thread.Record.numberInfos.Add(numbers);
             thread.Time = lastTime;
             this.Add(thread);
             return thread;

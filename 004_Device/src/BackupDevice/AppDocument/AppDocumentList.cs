@@ -19,17 +19,19 @@ namespace ZALRELIN.Device.Backup
         protected override bool OnSave(ZALRELIN.Device.AsyncTask task, object userState)
         {
             AppDocumentContent content = new AppDocumentContent();
-            AcceptChanges();
             content.Apps = GetRecords<AppDocumentRecord>();
             foreach (AppDocumentItem doc in this)
             {
                 AppDocumentRecord record = doc.Record;
-                doc.AcceptChanges();
                 record.Documents = doc.Documents.GetRecords<AppDocumentFileRecord>();
             }
 
             bool ret = owner.Device.FileManager.SavePList(AppDocsListName, content);
-            this.syncState = SyncState.FullRead;
+            if (ret)
+            {
+                AcceptChanges();
+                this.syncState = SyncState.FullRead;
+            }
             return ret;
         }
 

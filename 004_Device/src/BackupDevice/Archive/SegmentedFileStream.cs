@@ -25,12 +25,20 @@ namespace ZALRELIN.Device
             this.segmentSize = segmentSize > 0 ? segmentSize : long.MaxValue;
             segments.Add(new FileStream(path, mode, access, share));
             bool truncate = mode == FileMode.Create || mode == FileMode.Truncate || mode == FileMode.CreateNew;
-            for (int i = 1; segmentSize > 0 && File.Exists(SegmentName(path, i)); i++)
+            try
             {
-                if (truncate)
-                    File.Delete(SegmentName(path, i));
-                else
-                    segments.Add(new FileStream(SegmentName(path, i), FileMode.Open, access, share));
+                for (int i = 1; segmentSize > 0 && File.Exists(SegmentName(path, i)); i++)
+                {
+                    if (truncate)
+                        File.Delete(SegmentName(path, i));
+                    else
+                        segments.Add(new FileStream(SegmentName(path, i), FileMode.Open, access, share));
+                }
+            }
+            catch
+            {
+                Dispose();
+                throw;
             }
         }
 

@@ -133,16 +133,20 @@ namespace ZALRELIN.Device.Backup
 
         public long FileSize(string path)
         {
-            long size;
-            if (written.TryGetValue(EntryName(path), out size))
-                return size;
-            WUL.Zip.ZipEntry entry = Archive.Exists ? Archive.GetEntry(EntryName(path)) : null;
-            return entry == null ? 0 : entry.Size;
+            lock (Archive.SyncRoot)
+            {
+                long size;
+                if (written.TryGetValue(EntryName(path), out size))
+                    return size;
+                WUL.Zip.ZipEntry entry = Archive.Exists ? Archive.GetEntry(EntryName(path)) : null;
+                return entry == null ? 0 : entry.Size;
+            }
         }
 
         public bool Exists(string path)
         {
-            return written.ContainsKey(EntryName(path)) || (Archive.Exists && Archive.GetEntry(EntryName(path)) != null);
+            lock (Archive.SyncRoot)
+                return written.ContainsKey(EntryName(path)) || (Archive.Exists && Archive.GetEntry(EntryName(path)) != null);
         }
 
         /// <summary>Forgets the entries written through it.</summary>

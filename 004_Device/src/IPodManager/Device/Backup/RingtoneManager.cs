@@ -151,7 +151,7 @@ namespace ZALRELIN.Device.Backup
             else
                 fullName = PathUtils.ReplacePathInvalidChars(destFileName, '_');
 
-            Ringtone media = new Ringtone(this.owner, ++maxId, fullName, MediaCategoryType.Ringtone);
+            Ringtone media = new Ringtone(this.owner, ++maxId, fullName, category);
             Add(media);
             return media;
         }

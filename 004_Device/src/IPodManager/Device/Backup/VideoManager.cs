@@ -54,7 +54,6 @@ namespace ZALRELIN.Device.Backup
             foreach (VideoFolder folder in this.Folders)
             {
                 VideoFolderRecord folderRecord = folder.Record;
-                folder.Items.AcceptChanges();
                 folderRecord.Items = folder.Items.GetRecords<VideoRecord>();
             }
 

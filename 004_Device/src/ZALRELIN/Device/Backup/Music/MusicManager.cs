@@ -52,7 +52,6 @@ namespace ZALRELIN.Device.Backup {
 
         protected override bool OnSave(AsyncTask task, object userState) {
             Serialization.MusicContent rc = new Serialization.MusicContent();
-            musicList.AcceptChanges();
             rc.Musics = this.musicList.GetRecords<Serialization.AudioRecord>();
             bool ret = this.device.FileManager.SavePList(MusicListFileName, rc);
             if(ret) {

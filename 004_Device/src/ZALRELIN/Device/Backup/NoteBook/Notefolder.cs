@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.Backup {
         , INoteFolder {
 
         private NotesManager owner;
-        private MediaAttributes attrs;
+        private MediaAttributes attrs = MediaAttributes.CanAddChild | MediaAttributes.CanRename | MediaAttributes.CanDelete;
         private NoteItemList items;
         #region Contructors
         public NoteFolder(NotesManager owner, string folderName) {
