@@ -20,10 +20,13 @@ namespace ZALRELIN.Device.Backup
         protected override bool OnSave(AsyncTask task, object userState)
         {
             AppContent content = new AppContent();
-            AcceptChanges();
             content.Applications = GetRecords<AppRecord>();
             bool ret = owner.Device.FileManager.SavePList(AppsListName, content);
-            this.syncState = SyncState.FullRead;
+            if (ret)
+            {
+                AcceptChanges();
+                this.syncState = SyncState.FullRead;
+            }
             return ret;
         }
 
