@@ -205,6 +205,14 @@ namespace DrFone.Tests
             }, device => { });
         }
 
+        [Fact]
+        public void PictureThatCannotBeDecodedHasNoThumbnail()
+        {
+            string heic = Path.Combine(TestEnv.NewDir("media"), "photo.heic");
+            File.WriteAllBytes(heic, Photo);
+            Assert.Null(new FileMediaHelper(heic).GetThumbnailImage(new System.Drawing.Size(64, 64)));
+        }
+
         /// <summary>The statistics of a phone, handed to the backup's.</summary>
         class PhoneStatistics : IDataStatistics2
         {

@@ -162,6 +162,13 @@ namespace DrFone.Tests
                 Assert.Equal(SmsPicture, Content(picture));
                 ISmsThread ann = sms.Threads.Find(new[] { "+15550142", "+1 (555) 0199" });
                 Assert.Equal("Lunch?", Assert.Single(ann.Items.Cast<ISmsItem>()).Body);
+                Assert.False(((SMSManager)sms).Capacitabilities.HasFlag(SmsCapacitabilities.Send));
+                SyncCompletedEventArgs saved = null;
+                ((SmsItem)messages[0]).Save((s, e) => saved = e, null);
+                Assert.Same(messages[0], ((SyncItemCompletedEventArgs)saved).Item);
+                // Messages and threads added after the load take new ids.
+                Assert.DoesNotContain(bob.Items.Add(SmsType.Sent, "+15550100", "Bye").Id, messages.Select(m => m.Id));
+                Assert.DoesNotContain(sms.Threads.Add(0, new[] { "+1 555-0111" }, SmsTime).Id, new[] { bob.Id, ann.Id });
             }
             using (BackupDevice device = new BackupDevice(new ArchiveInfo(path, FileAccess.Read), BackupRestoreMode.Restore))
                 Assert.True(device.Connect());
@@ -188,6 +195,8 @@ namespace DrFone.Tests
                 Assert.Equal(new[] { "b.png" }, archive.GetFiles("Card", SearchOption.TopDirectoryOnly).Select(f => ((ArchiveFileInfo)f).Name));
                 Assert.Equal(3, archive.GetFiles(SearchOption.AllDirectories).Length);
                 Assert.True(archive.GetFileInfo("Card/DCIM/a.jpg").Exists);
+                IArchiveDirectoryInfo dcim = ((ArchiveFileInfo)archive.GetFileInfo("Card/DCIM/a.jpg")).Directory;
+                Assert.Equal(new[] { "a.jpg" }, dcim.GetFiles(SearchOption.TopDirectoryOnly).Select(f => ((ArchiveFileInfo)f).Name));
 
                 archive.Delete("Notes.list");
                 archive.Flush();
@@ -207,6 +216,13 @@ namespace DrFone.Tests
                 using (ArchiveInfo archive = new ArchiveInfo(path, FileAccess.Read, wrong))
                     Assert.ThrowsAny<Exception>(() => archive.OpenRead("Card/b.png").ReadByte());
             }
+            // Info made from an open archive keeps its path and password when the path changes.
+            using (BackupBaseInfo info = new BackupBaseInfo(new ArchiveInfo(path, FileAccess.Read, "secret"), BackupRestoreMode.Restore))
+            {
+                Assert.Equal(path, info.Path);
+                info.Path = path + ".copy";
+                Assert.Equal("secret", info.Archive.Password);
+            }
         }
 
         [Fact]
@@ -222,6 +238,7 @@ namespace DrFone.Tests
             using (BackupDevice device = new BackupDevice(path, null, BackupRestoreMode.Backup))
             {
                 Assert.False(device.Connect());
+                Assert.Equal(ZALRELIN.Device.Connection.DeviceConnectionStatus.Disconnected, device.Connection.Status);
                 device.DisConnect();
             }
             Assert.Equal(size, new FileInfo(path).Length);

@@ -167,7 +167,9 @@ namespace DrFone.Tests
                 IPlaylist road = Assert.Single(music.Playlists.Cast<IPlaylist>());
                 Assert.Equal("Road", road.Title);
                 Assert.Same(road, music.Playlists.Find(road.Id));
-                Assert.Equal(songs[0].Id, Assert.Single(road.Items.Cast<IPlaylistItem>()).MediaId);
+                IPlaylistItem item = Assert.Single(road.Items.Cast<IPlaylistItem>());
+                Assert.Equal(songs[0].Id, item.MediaId);
+                Assert.Same(item, ((PlaylistItems)road.Items).FindById(item.Id));
             });
         }
 
@@ -217,6 +219,7 @@ namespace DrFone.Tests
                 Assert.Equal(MemoTime.ToUniversalTime(), items[0].AddedTime.ToUniversalTime());
                 Assert.Equal(MemoTime.AddDays(1).ToUniversalTime(), items[1].ModifiedTime.ToUniversalTime());
                 Assert.Equal("Card/Recordings/2022/talk.m4a", items[1].Path);
+                Assert.Equal("Card/Recordings/2022/new.m4a", ((RecordingList)memos.Recordings).Add("Card/Recordings/2022/new.m4a").Path);
             });
         }
 

@@ -230,6 +230,12 @@ namespace DrFone.Tests
                 // Items added after the load take new ids.
                 Assert.Equal(3, manager.Calendars.Add().Id);
                 Assert.Equal(3, manager.Events.Add().Id);
+                // Assigned twice, an event holds one copy of the reminders and attendees.
+                CalendarEvent copy = (CalendarEvent)manager.Events.Add();
+                copy.Assign(party);
+                copy.Assign(party);
+                Assert.Equal(new long[] { 15, 60 }, copy.Reminders.Cast<ICalendarReminderItem>().Select(r => r.Minutes));
+                Assert.Single(copy.Attendees.Cast<ICalendarAttendeeItem>());
             });
         }
     }

@@ -258,7 +258,7 @@ namespace ZALRELIN.Device.Backup{
 
 		public IPlaylistItem FindById(object id){
 			foreach (PlaylistItem e in this) {
-				if(e.Id.Equals(id))
+				if(((IObjectIdKeyDataItem)e).Id.Equals(id))
 					return e;
 			}
 			return null;

@@ -120,7 +120,7 @@ namespace ZALRELIN.Device.Backup.Archive
                 {
                     return null;
                 }
-                return new ArchiveDirectoryInfo(this.archive, dirPath);
+                return new ArchiveDirectoryInfo(this.archive, dirPath.Length == 0 ? dirPath : dirPath + "/");
             }
         }
         #endregion

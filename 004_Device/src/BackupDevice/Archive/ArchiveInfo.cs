@@ -96,6 +96,8 @@ namespace ZALRELIN.Device.Backup.Archive
                     catch (Exception e)
                     {
                         ZALRELIN.Common.Loger.Write("Close ArchiveInfo Error: ", e);
+                        file.Close();
+                        throw;
                     }
                     finally
                     {
@@ -126,7 +128,7 @@ namespace ZALRELIN.Device.Backup.Archive
                     Loger.Write("Create ZipFile Error: " + e.ToString(), e);
                     baseStream.Close();
                     baseStream.Dispose();
-                    return;
+                    throw;
                 }
                 this.zipFile.Password = password;
             }

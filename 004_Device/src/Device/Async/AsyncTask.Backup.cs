@@ -104,8 +104,8 @@ namespace ZALRELIN.Device
             RunInline();
         }
 
-        public DummyAsyncTask(bool success, SyncItemCompletedHandler completed, object userState)
-            : this(success, completed == null ? null : new SyncCompletedHandler(completed), userState)
+        public DummyAsyncTask(bool success, SyncItemCompletedHandler completed, object userState, IDataItem item = null)
+            : this(success, completed == null ? null : (SyncCompletedHandler)((s, e) => completed(s, new SyncItemCompletedEventArgs(e, item))), userState)
         {
         }
 

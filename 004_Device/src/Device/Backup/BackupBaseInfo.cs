@@ -25,6 +25,9 @@ namespace ZALRELIN.Device.Backup
         public BackupBaseInfo(ArchiveInfo archiveInfo, BackupRestoreMode mode)
             : base(archiveInfo.FullName, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, MobilePlatformID.Backup, string.Empty, string.Empty, false)
         {
+            this.path = archiveInfo.FullName;
+            this.password = archiveInfo.Password;
+            this.mode = mode;
             this.archive = archiveInfo;
         }
 

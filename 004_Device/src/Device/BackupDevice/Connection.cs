@@ -78,6 +78,7 @@ namespace ZALRELIN.Device.Backup
                                 Status = DeviceConnectionStatus.Connected;
                                 return true;
                             }
+                            Status = DeviceConnectionStatus.Disconnected;
                         }
                         break;
 

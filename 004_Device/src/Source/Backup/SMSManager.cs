@@ -11,7 +11,6 @@ namespace ZALRELIN.Device.Backup
 		BackupDevice device;
 
 		const SmsCapacitabilities capacitities =
-			SmsCapacitabilities.Send |
 			SmsCapacitabilities.NeedSaveThreadOperation |
 			SmsCapacitabilities.NewThreadCanSave ;
 

@@ -32,7 +32,7 @@ namespace ZALRELIN.Device.Backup
 		{
 			this.Record = record;
 
-			this.Record.Time = ZALRELIN.Device.Base.Utility.DateTimeUtility.UtcToLocal(record.Time);
+			this.Record.Time = ZALRELIN.Device.Base.Utility.DateTimeUtility.LocalToUtc(record.Time);
 
 			if(record.Attachments != null)
 			{
@@ -69,7 +69,7 @@ namespace ZALRELIN.Device.Backup
 
 		public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
 		{
-			return new DummyAsyncTask(false, completed, userState);
+			return new DummyAsyncTask(false, completed, userState, this);
 		}
 
 		#region ISmsItem Members

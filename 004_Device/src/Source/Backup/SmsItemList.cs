@@ -32,6 +32,13 @@ namespace ZALRELIN.Device.Backup
 			}
 		}
 
+		protected override void OnAddItem(SmsItem item)
+		{
+			base.OnAddItem(item);
+			if(item.Id > this.maxId)
+				this.maxId = item.Id;
+		}
+
 		protected override bool OnLoad(AsyncTask task, object userState)
 		{
 			return true;

@@ -29,6 +29,8 @@ namespace ZALRELIN.Device.Backup
 				foreach(SmsThreadRecord threadRecord in content.Threads)
 				{
 					SmsThread thread = new SmsThread(owner, threadRecord);
+					if(thread.Id > this.maxId)
+						this.maxId = thread.Id;
 					this.ListAdd(thread);
 					thread.AcceptChanges();
 					foreach(SmsItemRecord itemRecord in threadRecord.Items)

@@ -63,8 +63,9 @@ namespace ZALRELIN.Device.Backup
             if(this.Record.Thumbnail != null && this.Record.Thumbnail.Length > 0)
             {
                 using (MemoryStream stream = new MemoryStream(this.Record.Thumbnail))
+                using (Image image = Image.FromStream(stream))
                 {
-                    return Image.FromStream(stream);
+                    return new Bitmap(image);
                 }
             }
             else if(!string.IsNullOrEmpty(this.Record.ThumbnailPath))
@@ -74,8 +75,9 @@ namespace ZALRELIN.Device.Backup
                     if(this.FileManager.GetFile(this.Record.ThumbnailPath, consumer, null, null).WaitDone() && consumer.Length > 0)
                     {
                         using (Stream stream = IFileProviderHelper.OpenRead(consumer))
+                        using (Image image = Image.FromStream(stream))
                         {
-                            return Image.FromStream(stream);
+                            return new Bitmap(image);
                         }
                     }
                 }

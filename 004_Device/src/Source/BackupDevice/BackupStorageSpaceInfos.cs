@@ -84,7 +84,7 @@ namespace ZALRELIN.Device.Backup
 
             if (result == null)
             {
-                result = new DriveInfo(backupDir.Root.Name);
+                result = new DriveInfo(dirInfo.Root.Name);
             }
 
             if (System.Environment.OSVersion.Version.Major >= 19)

@@ -60,7 +60,17 @@ namespace ZALRELIN.Device
         {
             if (string.IsNullOrEmpty(path) || !File.Exists(path) || MediaTypeHelper.MediaTypeByFileName(path) != MediaType.Image)
                 return null;
-            using (Image image = Image.FromFile(path))
+            Image image;
+            try
+            {
+                image = Image.FromFile(path);
+            }
+            catch (OutOfMemoryException)
+            {
+                // GDI+ reports a format it cannot decode (e.g. HEIC, WebP) this way.
+                return null;
+            }
+            using (image)
             {
                 double scale = Math.Min(1.0, Math.Min((double)resolution.Width / image.Width, (double)resolution.Height / image.Height));
                 int w = Math.Max(1, (int)(image.Width * scale)), h = Math.Max(1, (int)(image.Height * scale));

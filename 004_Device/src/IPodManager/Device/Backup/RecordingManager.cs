@@ -147,8 +147,8 @@ namespace ZALRELIN.Device.Backup
             if (String.IsNullOrEmpty(UnixPath.GetDirectoryName(destFileName)))
                 fullName = UnixPath.Combine(owner.Device.StorageInfos.Card.RootPath, UnixPath.Combine(recordingsFolder, PathUtils.ReplaceFileNameInvalidChars(destFileName)));
             else
-                fullName = PathUtils.ReplaceFileNameInvalidChars(destFileName);
-            RecordingMedia media = new RecordingMedia(this.owner, ++this.maxId, fullName, MediaCategoryType.Recording);
+                fullName = PathUtils.ReplacePathInvalidChars(destFileName, '_');
+            RecordingMedia media = new RecordingMedia(this.owner, ++this.maxId, fullName, category);
             this.Add(media);
             return media;
         }

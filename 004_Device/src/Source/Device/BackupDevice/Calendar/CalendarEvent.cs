@@ -273,6 +273,7 @@ namespace ZALRELIN.Device.Backup
 				this.Record.Interval = calendarEvent.Interval;
 				this.Record.InviteStatus = calendarEvent.InviteStatus;
 
+				this.reminders.Clear();
 				if( calendarEvent.Reminders != null )
 				{
 					foreach( ICalendarReminderItem reminder in calendarEvent.Reminders )
@@ -280,6 +281,7 @@ namespace ZALRELIN.Device.Backup
 						this.reminders.Add(new CalendarReminderItem(reminder.Id, reminder.Minutes));
 					}
 				}
+				this.attendees.Clear();
 				if( calendarEvent.Attendees != null )
 				{
 					foreach( ICalendarAttendeeItem attendee in calendarEvent.Attendees )
