@@ -221,7 +221,7 @@ namespace ZALRELIN.Device.Backup
 
         public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
         {
-            return new DummyAsyncTask(false, completed, userState);
+            return new DummyAsyncTask(false, completed, userState, this);
         }
 
         // IWeChatThread
@@ -318,7 +318,7 @@ namespace ZALRELIN.Device.Backup
 
         public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
         {
-            return new DummyAsyncTask(false, completed, userState);
+            return new DummyAsyncTask(false, completed, userState, this);
         }
 
         public WeChatThread Thread
@@ -681,12 +681,12 @@ namespace ZALRELIN.Device.Backup
 
         public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
         {
-            return new DummyAsyncTask(false, completed, userState);
+            return new DummyAsyncTask(false, completed, userState, this);
         }
 
         internal AsyncTask GetSaveTask(SyncItemCompletedHandler completed, object userState)
         {
-            return new DummyAsyncTask(false, completed, userState);
+            return new DummyAsyncTask(false, completed, userState, this);
         }
 
         public int Id

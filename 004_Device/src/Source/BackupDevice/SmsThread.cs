@@ -135,7 +135,7 @@ namespace ZALRELIN.Device.Backup
 
         public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
         {
-            return new DummyAsyncTask(false, completed, userState);
+            return new DummyAsyncTask(false, completed, userState, this);
         }
 
         public ISmsItem SendSms(string toNumber, string content, SmsType smsType, 

@@ -36,7 +36,7 @@ namespace ZALRELIN.Device.Backup {
         #endregion
         #region IPersist Methods
         public IAsyncTask Save(SyncItemCompletedHandler completed, object userState) {
-            return new DummyAsyncTask(true, completed, userState);
+            return new DummyAsyncTask(true, completed, userState, this);
         }
 
         #endregion

@@ -34,7 +34,7 @@ namespace ZALRELIN.Device.Backup {
         #region IPersist Methods
         // Do nothing because note item cannot save as alone.
         public IAsyncTask Save(SyncItemCompletedHandler completed, object userState) {
-            return new DummyAsyncTask(false, completed, userState);
+            return new DummyAsyncTask(false, completed, userState, this);
         }
         #endregion
 
