@@ -84,13 +84,13 @@ namespace DrFone.OnlineRating
                 request.Timeout = 20000;
                 byte[] postBytes = Encoding.UTF8.GetBytes(param);
                 request.ContentLength = postBytes.Length;
-                using Stream requestStream = request.GetRequestStream();
+                Stream requestStream = request.GetRequestStream();
                 requestStream.Write(postBytes, 0, postBytes.Length);
                 requestStream.Close();
 
-                using var response = (HttpWebResponse)request.GetResponse();
-                using Stream responseStream = response.GetResponseStream();
-                using StreamReader reader = new StreamReader(responseStream);
+               var response = (HttpWebResponse)request.GetResponse();
+                Stream responseStream = response.GetResponseStream();
+                StreamReader reader = new StreamReader(responseStream);
                 string jsonStr = reader.ReadToEnd();
                 reader.Close();
                 responseStream.Close();

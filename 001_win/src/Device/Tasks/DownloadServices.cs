@@ -78,8 +78,6 @@ namespace ZALRELIN.Tasks.Download
                 {
                     HttpWebResponse response = ex.Response as HttpWebResponse;
                     ErrorCode = response != null ? (int)response.StatusCode : -1;
-                    if (response != null)
-                        response.Close();
                     ErrorText = ex.Message;
                     Loger.WriteLine("Download " + url + " failed: ", ex);
                     File.Delete(part);
