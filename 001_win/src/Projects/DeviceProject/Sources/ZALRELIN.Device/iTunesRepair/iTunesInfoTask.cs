@@ -342,26 +342,24 @@ namespace ZALRELIN.Device.iTunesRepair
                     {
                         try
                         {
-                            using (RegistryKey curKey = rk.OpenSubKey(subkey))
+                            using RegistryKey curKey = rk.OpenSubKey(subkey);
+                            string helplink = curKey.GetValue("HelpLink", string.Empty).ToString();
+                            string urlaboutinfo = curKey.GetValue("URLInfoAbout", string.Empty).ToString();
+                            if (IsiTunesComponetnts(helplink, urlaboutinfo))
                             {
-                                string helplink = curKey.GetValue("HelpLink", string.Empty).ToString();
-                                string urlaboutinfo = curKey.GetValue("URLInfoAbout", string.Empty).ToString();
-                                if (IsiTunesComponetnts(helplink, urlaboutinfo))
+                                iTunesComponentInfo itunesComponentInfo =new iTunesComponentInfo();
+                                itunesComponentInfo.URLInfoAbout = urlaboutinfo;
+                                itunesComponentInfo.HelpLink = helplink;
+                                itunesComponentInfo.DisplayName = curKey.GetValue("DisplayName", string.Empty).ToString();
+                                itunesComponentInfo.DisplayVersion = curKey.GetValue("DisplayVersion", string.Empty).ToString();
+                                itunesComponentInfo.InstallDate = curKey.GetValue("InstallDate", string.Empty).ToString();
+                                itunesComponentInfo.InstallLocation = curKey.GetValue("InstallLocation", string.Empty).ToString();
+                                itunesComponentInfo.UninstallString = curKey.GetValue("UninstallString", string.Empty).ToString();
+                                itunesComponentInfo.Type = iTunesType.iTunesPC;
+                                if (!iTunesComponentsList.Contains(itunesComponentInfo))
                                 {
-                                    iTunesComponentInfo itunesComponentInfo =new iTunesComponentInfo();
-                                    itunesComponentInfo.URLInfoAbout = urlaboutinfo;
-                                    itunesComponentInfo.HelpLink = helplink;
-                                    itunesComponentInfo.DisplayName = curKey.GetValue("DisplayName", string.Empty).ToString();
-                                    itunesComponentInfo.DisplayVersion = curKey.GetValue("DisplayVersion", string.Empty).ToString();
-                                    itunesComponentInfo.InstallDate = curKey.GetValue("InstallDate", string.Empty).ToString();
-                                    itunesComponentInfo.InstallLocation = curKey.GetValue("InstallLocation", string.Empty).ToString();
-                                    itunesComponentInfo.UninstallString = curKey.GetValue("UninstallString", string.Empty).ToString();
-                                    itunesComponentInfo.Type = iTunesType.iTunesPC;
-                                    if (!iTunesComponentsList.Contains(itunesComponentInfo))
-                                    {
-                                        Loger.WriteLine(string.Format("PC iTunes {0}, path is :{1}", itunesComponentInfo.DisplayName, itunesComponentInfo.InstallLocation), LogLevel.Detail | LogLevel.ToFile);
-                                        iTunesComponentsList.Add(itunesComponentInfo);
-                                    }
+                                    Loger.WriteLine(string.Format("PC iTunes {0}, path is :{1}", itunesComponentInfo.DisplayName, itunesComponentInfo.InstallLocation), LogLevel.Detail | LogLevel.ToFile);
+                                    iTunesComponentsList.Add(itunesComponentInfo);
                                 }
                             }
                         }

@@ -79,10 +79,8 @@ namespace ZALRELIN.Device.iTunesRepair
                     ServiceStartType type = ServiceHelper.GetStartType(serviceName);
                     if (type != ServiceStartType.Disabled && type != ServiceStartType.DemandStart)
                     {
-                        using (ServiceController sc = new ServiceController(serviceName))
-                        {
-                            ServiceControllerStatus status = sc.Status;
-                        }
+                        using ServiceController sc = new ServiceController(serviceName);
+                        ServiceControllerStatus status = sc.Status;
                         return true;
 
                     }
