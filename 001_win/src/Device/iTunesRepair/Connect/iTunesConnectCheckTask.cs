@@ -19,7 +19,7 @@ namespace ZALRELIN.Device.iTunesRepair.Connect
             List<string> deviceinstanceids = Scan();
             if (deviceinstanceids == null || deviceinstanceids.Count <= 0)
             {
-                ErrorCode = 2;
+                ErrorCode = (int)iTunesConnectError.NoDeviceConnected;
                 ErrorText = "NoDeviceConnected";
             }
             Loger.WriteLine("End Check Apple Driver, Result is: " + this.ErrorText, LogLevel.Info | LogLevel.ToFile);
@@ -53,7 +53,7 @@ namespace ZALRELIN.Device.iTunesRepair.Connect
                             case DevNodeStatus.CM_PROB_FAILED_INSTALL:
                             case DevNodeStatus.CM_PROB_HELD_FOR_EJECT:
                                 {
-                                    ErrorCode = 4;
+                                    ErrorCode = (int)iTunesConnectError.DriverFailed;
                                     ErrorText = "DriverFailed";
                                     break;
                                 }
