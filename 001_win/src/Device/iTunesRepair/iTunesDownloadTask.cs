@@ -46,7 +46,7 @@ namespace ZALRELIN.Device.iTunesRepair
         {
             if (string.IsNullOrEmpty(itunesurl))
             {
-                ErrorCode = -8;
+                ErrorCode = (int)RepairiTunesErrorCode.iTunesDownUrlError;
                 ErrorText = "Down url is null";
                 Loger.WriteLine(ErrorText , LogLevel.Info); 
                 return false;
@@ -79,7 +79,7 @@ namespace ZALRELIN.Device.iTunesRepair
                 return true;
             }
 
-            ErrorCode = -2;
+            ErrorCode = (int)RepairiTunesErrorCode.DownloadedFailed;
             ErrorText = "Down repair packet failed";
             Loger.WriteLine(ErrorText,LogLevel.Info);
             return false;

@@ -437,7 +437,7 @@ namespace ZALRELIN.Device.iTunesRepair
                 return true;
             }
                    
-            ErrorCode = -2;
+            ErrorCode = (int)RepairiTunesErrorCode.DownloadedFailed;
             ErrorText = "DowniTunes failed";
             Loger.WriteLine( ErrorText  , LogLevel.Info); 
             return false;
@@ -481,7 +481,7 @@ namespace ZALRELIN.Device.iTunesRepair
                 ret = base.ExecuteTask(unTask,"DecompressiTunes",TaskStep.DecompressiTunes, dweight);
                 if (!ret)
                 {
-                    ErrorCode = -3;
+                    ErrorCode = (int)RepairiTunesErrorCode.DecompressFailed;
                 }
 
             }
@@ -489,7 +489,7 @@ namespace ZALRELIN.Device.iTunesRepair
             {
                 Loger.WriteLine("UnZipiTunes failed: " , ex);
                 ret = false;
-                ErrorCode = -3;
+                ErrorCode = (int)RepairiTunesErrorCode.DecompressFailed;
             }
             return ret;
         }
