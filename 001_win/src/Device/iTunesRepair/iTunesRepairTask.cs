@@ -191,12 +191,12 @@ namespace ZALRELIN.Device.iTunesRepair
         private void GetRepairStep()
         {
             nStep = 0;
-            if (((int)iTunesError & (int)iTunesErrorCode.iTunesMixed) == (int)iTunesErrorCode.iTunesMixed)   //系统里面iTuens版本太多，随机出问题 重装前先卸载
+            if ((iTunesError & iTunesErrorCode.iTunesMixed) == iTunesErrorCode.iTunesMixed)   //系统里面iTuens版本太多，随机出问题 重装前先卸载
             {
                 nStep++;
             }
 
-            if (((int)iTunesError & (int)iTunesErrorCode.iTunesError) == (int)iTunesErrorCode.iTunesError)    //主程序不存在或者 子规则掉失
+            if ((iTunesError & iTunesErrorCode.iTunesError) == iTunesErrorCode.iTunesError)    //主程序不存在或者 子规则掉失
             {
                 nStep++;
                 iTunesError |= iTunesErrorCode.iTunesError | iTunesErrorCode.AppleMobileDeviceSupportError | iTunesErrorCode.BonjourError | iTunesErrorCode.AppleApplicationSupport32Error |
@@ -205,27 +205,27 @@ namespace ZALRELIN.Device.iTunesRepair
                     iTunesError |= iTunesErrorCode.AppleApplicationSupport64Error;
             }
 
-            if (((int)iTunesError & (int)iTunesErrorCode.AppleApplicationSupport32Error) == (int)iTunesErrorCode.AppleApplicationSupport32Error) //坏掉失
+            if ((iTunesError & iTunesErrorCode.AppleApplicationSupport32Error) == iTunesErrorCode.AppleApplicationSupport32Error) //坏掉失
             {
                 nStep++;
             }
 
-            if (((int)iTunesError & (int)iTunesErrorCode.AppleApplicationSupport64Error) == (int)iTunesErrorCode.AppleApplicationSupport64Error) //坏掉失
+            if ((iTunesError & iTunesErrorCode.AppleApplicationSupport64Error) == iTunesErrorCode.AppleApplicationSupport64Error) //坏掉失
             {
                 nStep++;
             }
 
-            if (((int)iTunesError & (int)iTunesErrorCode.AppleMobileDeviceSupportError) == (int)iTunesErrorCode.AppleMobileDeviceSupportError)  //ApplemobileSuport 被修复
+            if ((iTunesError & iTunesErrorCode.AppleMobileDeviceSupportError) == iTunesErrorCode.AppleMobileDeviceSupportError)  //ApplemobileSuport 被修复
             {
                 nStep++;
             }
 
-            if (((int)iTunesError & (int)iTunesErrorCode.BonjourError) == (int)iTunesErrorCode.BonjourError)  //bonjour 被修复 bonjour被修复了
+            if ((iTunesError & iTunesErrorCode.BonjourError) == iTunesErrorCode.BonjourError)  //bonjour 被修复 bonjour被修复了
             {
                 nStep++;
             }
 
-            if (((int)iTunesError & (int)iTunesErrorCode.AppleSoftwareUpdateError) == (int)iTunesErrorCode.AppleSoftwareUpdateError)   //Applesoftware没有成功 也修复
+            if ((iTunesError & iTunesErrorCode.AppleSoftwareUpdateError) == iTunesErrorCode.AppleSoftwareUpdateError)   //Applesoftware没有成功 也修复
             {
                 nStep++;
             }
@@ -307,7 +307,7 @@ namespace ZALRELIN.Device.iTunesRepair
         private void RepairiTunes(double stepWeight)
         {
             double itemStepWeight = stepWeight / nStep;
-            if (bRepair && base.CanContinue && (((int)iTunesError & (int)iTunesErrorCode.iTunesMixed) == (int)iTunesErrorCode.iTunesMixed))
+            if (bRepair && base.CanContinue && ((iTunesError & iTunesErrorCode.iTunesMixed) == iTunesErrorCode.iTunesMixed))
             {
                 bRepair = RepairiTunesMix(itemStepWeight, "iTunesMixed");
             }
@@ -321,32 +321,32 @@ namespace ZALRELIN.Device.iTunesRepair
                                               "/quiet /passive /norestart"));
             }
 
-            if (bRepair && base.CanContinue && ((int)iTunesError & (int)iTunesErrorCode.AppleApplicationSupport32Error) == (int)iTunesErrorCode.AppleApplicationSupport32Error)   //修复AppleApplicationSupport32
+            if (bRepair && base.CanContinue && (iTunesError & iTunesErrorCode.AppleApplicationSupport32Error) == iTunesErrorCode.AppleApplicationSupport32Error)   //修复AppleApplicationSupport32
             {
                 bRepair = RepariiTunesComonet(iTunesErrorCode.AppleApplicationSupport32Error, "AppleApplicationSupport32", itemStepWeight);
             }
 
-            if (bRepair && base.CanContinue && ((int)iTunesError & (int)iTunesErrorCode.AppleApplicationSupport64Error) == (int)iTunesErrorCode.AppleApplicationSupport64Error)   //修复AppleApplicationSupport64
+            if (bRepair && base.CanContinue && (iTunesError & iTunesErrorCode.AppleApplicationSupport64Error) == iTunesErrorCode.AppleApplicationSupport64Error)   //修复AppleApplicationSupport64
             {
                 bRepair = RepariiTunesComonet(iTunesErrorCode.AppleApplicationSupport64Error, "AppleApplicationSupport64", itemStepWeight);
             }
 
-            if (bRepair && base.CanContinue && ((int)iTunesError & (int)iTunesErrorCode.AppleMobileDeviceSupportError) == (int)iTunesErrorCode.AppleMobileDeviceSupportError)  //修复AppleMobileDeviceSupport
+            if (bRepair && base.CanContinue && (iTunesError & iTunesErrorCode.AppleMobileDeviceSupportError) == iTunesErrorCode.AppleMobileDeviceSupportError)  //修复AppleMobileDeviceSupport
             {
                 bRepair = RepariiTunesComonet(iTunesErrorCode.AppleMobileDeviceSupportError, "AppleMobileDeviceSupport", itemStepWeight);
             }
 
-            if (bRepair && base.CanContinue && ((int)iTunesError & (int)iTunesErrorCode.BonjourError) == (int)iTunesErrorCode.BonjourError)  //修复Bonjour
+            if (bRepair && base.CanContinue && (iTunesError & iTunesErrorCode.BonjourError) == iTunesErrorCode.BonjourError)  //修复Bonjour
             {
                 bRepair = RepariiTunesComonet(iTunesErrorCode.BonjourError, "Bonjour", itemStepWeight);
             }
 
-            if (bRepair && base.CanContinue && ((int)iTunesError & (int)iTunesErrorCode.AppleSoftwareUpdateError) == (int)iTunesErrorCode.AppleSoftwareUpdateError)  //修复Apple软件  软件更新
+            if (bRepair && base.CanContinue && (iTunesError & iTunesErrorCode.AppleSoftwareUpdateError) == iTunesErrorCode.AppleSoftwareUpdateError)  //修复Apple软件  软件更新
             {
                 bRepair = RepariiTunesComonet(iTunesErrorCode.AppleSoftwareUpdateError, "AppleSoftwareUpdate", itemStepWeight);
             }
 
-            if (bRepair && base.CanContinue && ((int)iTunesError & (int)iTunesErrorCode.iTunesError) == (int)iTunesErrorCode.iTunesError)  //修复iTunses 主程序
+            if (bRepair && base.CanContinue && (iTunesError & iTunesErrorCode.iTunesError) == iTunesErrorCode.iTunesError)  //修复iTunses 主程序
             {
                 bRepair = RepariiTunesComonet(iTunesErrorCode.iTunesError,"iTunes",itemStepWeight);
             }
@@ -393,27 +393,27 @@ namespace ZALRELIN.Device.iTunesRepair
         {
             string findname = string.Empty;
 
-            if (((int)errorcode & (int)iTunesErrorCode.iTunesError) == (int)iTunesErrorCode.iTunesError)
+            if ((errorcode & iTunesErrorCode.iTunesError) == iTunesErrorCode.iTunesError)
             {
                 findname = "iTunes";
             }
-            else if (((int)errorcode & (int)iTunesErrorCode.AppleMobileDeviceSupportError) == (int)iTunesErrorCode.AppleMobileDeviceSupportError)
+            else if ((errorcode & iTunesErrorCode.AppleMobileDeviceSupportError) == iTunesErrorCode.AppleMobileDeviceSupportError)
             {
                 findname = "AppleMobileDeviceSupport";
             }
-            else if (((int)errorcode & (int)iTunesErrorCode.AppleApplicationSupport32Error) == (int)iTunesErrorCode.AppleApplicationSupport32Error)
+            else if ((errorcode & iTunesErrorCode.AppleApplicationSupport32Error) == iTunesErrorCode.AppleApplicationSupport32Error)
             {
                 findname = "AppleApplicationSupport.msi";
             }
-            else if (((int)errorcode & (int)iTunesErrorCode.AppleApplicationSupport64Error) == (int)iTunesErrorCode.AppleApplicationSupport64Error)
+            else if ((errorcode & iTunesErrorCode.AppleApplicationSupport64Error) == iTunesErrorCode.AppleApplicationSupport64Error)
             {
                 findname = "AppleApplicationSupport64";
             }
-            else if (((int)errorcode & (int)iTunesErrorCode.AppleSoftwareUpdateError) == (int)iTunesErrorCode.AppleSoftwareUpdateError)
+            else if ((errorcode & iTunesErrorCode.AppleSoftwareUpdateError) == iTunesErrorCode.AppleSoftwareUpdateError)
             {
                 findname = "AppleSoftwareUpdate";
             }
-            else if (((int)errorcode & (int)iTunesErrorCode.BonjourError) == (int)iTunesErrorCode.BonjourError)
+            else if ((errorcode & iTunesErrorCode.BonjourError) == iTunesErrorCode.BonjourError)
             {
                 findname = "Bonjour";
             }
