@@ -32,8 +32,8 @@ namespace ZALRELIN.Device.iTunesRepair.Connect
         {
             List<string> intances = new List<string>();
 
-            IEnumerable<IEnumDevNodeInfo> enumerators = DeviceHelper.SetupEnumClassDevs(Guid.Empty, "USB", true);
-            foreach (IEnumDevNodeInfo devnode in enumerators)
+            IEnumerable<IEnumDevNodeInfo> devnodes = DeviceHelper.SetupEnumClassDevs(Guid.Empty, "USB", true);
+            foreach (IEnumDevNodeInfo devnode in devnodes)
             {
 
                 string deviceinstanceid = devnode.InstanceId;

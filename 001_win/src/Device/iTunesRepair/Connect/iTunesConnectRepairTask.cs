@@ -33,34 +33,34 @@ namespace ZALRELIN.Device.iTunesRepair.Connect
             bool ret = true;
             bool bDetectionHasDevice = false;
 
-            List<string> ItemList = new List<string>();
-            IEnumerable<IEnumDevNodeInfo> _deviceEnumerator = DeviceHelper.SetupEnumClassDevs(Guid.Empty, "USB", true);
-            foreach (IEnumDevNodeInfo info in _deviceEnumerator)
+            List<string> instanceIds = new List<string>();
+            IEnumerable<IEnumDevNodeInfo> devnodes = DeviceHelper.SetupEnumClassDevs(Guid.Empty, "USB", true);
+            foreach (IEnumDevNodeInfo info in devnodes)
             {
                 if (bDetectionHasDevice)
                 {
                     break;
                 }
-                string strCompatibleID = info.InstanceId;
-                if (DeviceHelper.IsDeviceIDValid(strCompatibleID))
+                string instanceId = info.InstanceId;
+                if (DeviceHelper.IsDeviceIDValid(instanceId))
                 {
-                    if (ItemList.Contains(strCompatibleID))
+                    if (instanceIds.Contains(instanceId))
                         continue;
 
                     //检查VID 1452
                     int vid = 0;
-                    int.TryParse(DeviceHelper.GetVid(strCompatibleID), System.Globalization.NumberStyles.HexNumber, null, out vid);
+                    int.TryParse(DeviceHelper.GetVid(instanceId), System.Globalization.NumberStyles.HexNumber, null, out vid);
                     if (vid == 1452)
                     {
-                        ItemList.Add(strCompatibleID);
+                        instanceIds.Add(instanceId);
                         //Status
                         DevNodeStatus statu = info.Status;
                         switch (statu)
                         {
                             case DevNodeStatus.Disabled:
                                 {
-                                    Loger.WriteLine(  "Start Driver...." + strCompatibleID, LogLevel.Info);
-                                    ret = base.ExecuteTask(DriverInstallerUtils.ChangeDeviceNodeState(strCompatibleID,
+                                    Loger.WriteLine(  "Start Driver...." + instanceId, LogLevel.Info);
+                                    ret = base.ExecuteTask(DriverInstallerUtils.ChangeDeviceNodeState(instanceId,
                                            DriverInstallerUtils.StateChangeCode.EnableDevice));
 
                                     if (!ret)
