@@ -157,7 +157,7 @@ namespace ZALRELIN.Device.iTunesRepair
 
         private string GetiTunesAppPathFromRegisteredApplications()
         {
-            string a = string.Empty;
+            string apppath = string.Empty;
             if (OSUtils.OSVersion == FriendlyOSVersion.Win10)
             {
                 string dir = GetWin10iTunesAppDirName();
@@ -166,11 +166,11 @@ namespace ZALRELIN.Device.iTunesRepair
                     string program = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
                     program = program.Replace("(x86)", "").TrimEnd(' ');
                     string windowsapps = Path.Combine(program, "WindowsApps");
-                    a = Path.Combine(windowsapps, dir);
+                    apppath = Path.Combine(windowsapps, dir);
                 }
 
             }
-            return a;
+            return apppath;
         }
 
         private string GetWin10iTunesAppDirName()
