@@ -16,10 +16,10 @@ namespace ZALRELIN.Device.iTunesRepair
         {
             try
             {
-                Process[] pp = Process.GetProcesses();
-                if (pp != null && pp.Length > 0)
+                Process[] processes = Process.GetProcesses();
+                if (processes != null && processes.Length > 0)
                 {
-                    foreach (Process process in pp)
+                    foreach (Process process in processes)
                     {
                         try
                         {
@@ -45,10 +45,10 @@ namespace ZALRELIN.Device.iTunesRepair
         /// <param name="processid"></param>
         public static void CloseProcess(int processid)
         {
-            Process[] pp = Process.GetProcesses();
-            if (pp != null && pp.Length > 0)
+            Process[] processes = Process.GetProcesses();
+            if (processes != null && processes.Length > 0)
             {
-                foreach (Process process in pp)
+                foreach (Process process in processes)
                 {
                     if (process.Id == processid)
                     {
