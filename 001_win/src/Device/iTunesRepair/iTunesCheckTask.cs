@@ -40,13 +40,13 @@ namespace ZALRELIN.Device.iTunesRepair
                 this.StepCount = 5; 
             }
 
-            iTunesInfoTask iTask = new iTunesInfoTask(null, null);
-            if (ExecuteTask(iTask, 0.3))
+            iTunesInfoTask infoTask = new iTunesInfoTask(null, null);
+            if (ExecuteTask(infoTask, 0.3))
             {
-                if (iTask.iTunesComponents != null)
+                if (infoTask.iTunesComponents != null)
                 {
-                    itunesType = iTask.iTunesKind;
-                    iTunesComponentsList.AddRange(iTask.iTunesComponents);
+                    itunesType = infoTask.iTunesKind;
+                    iTunesComponentsList.AddRange(infoTask.iTunesComponents);
                 }
             }
             this.StepCount = itunesType != iTunesType.iTunesApp ? 7 : 5;

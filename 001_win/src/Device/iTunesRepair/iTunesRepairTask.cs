@@ -169,8 +169,8 @@ namespace ZALRELIN.Device.iTunesRepair
         private void GetDownloadiTunesVersion()
         {
             iTunesVersion = string.Empty;
-            iTunesInfoTask ipItunesTask = new iTunesInfoTask(null, null);
-            InstalledDir = ipItunesTask.GetiTunesAPPPathDir();
+            iTunesInfoTask infoTask = new iTunesInfoTask(null, null);
+            InstalledDir = infoTask.GetiTunesAPPPathDir();
             if (!string.IsNullOrEmpty(InstalledDir) && InstalledDir.Contains("AppleInc.iTunes"))
             {
                 IsiTunesApp = true;
@@ -291,11 +291,11 @@ namespace ZALRELIN.Device.iTunesRepair
         {
             if (!string.IsNullOrEmpty(InstalledDir))
             {
-                iTunesUninstalledTask itunesuniTask = new iTunesUninstalledTask(Path.GetFileName(InstalledDir),
+                iTunesUninstalledTask uninstallTask = new iTunesUninstalledTask(Path.GetFileName(InstalledDir),
                                                                         true,
                                                                         null,
                                                                         null);
-                return base.ExecuteTask(itunesuniTask, stepname, iTunesErrorCode.iTunesMixed, stepWeight);
+                return base.ExecuteTask(uninstallTask, stepname, iTunesErrorCode.iTunesMixed, stepWeight);
             }
             return false;
         }
