@@ -366,11 +366,11 @@ namespace ZALRELIN.Device.iTunesRepair
             return false;
         }
 
-        private bool InstallPackage(string packagename, iTunesErrorCode errorcode, string stepname ,double stepWeight)
+        private bool InstallPackage(string packagepath, iTunesErrorCode errorcode, string stepname ,double stepWeight)
         { 
                 IAsyncTask msitask = DriverInstallerUtils.InstallExeDriver(IntPtr.Zero,
                                                "msiexec.exe",
-                                              string.Format("/qn /i  \"{0}\" /norestart", packagename));
+                                              string.Format("/qn /i  \"{0}\" /norestart", packagepath));
                 bool ret = base.ExecuteTask(msitask, stepname, errorcode, stepWeight);
                 int result = IAsyncTaskHelper.WaitResultErrorCode(msitask, 1000);
                 if (result == 3010)
