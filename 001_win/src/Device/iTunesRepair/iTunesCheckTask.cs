@@ -262,15 +262,15 @@ namespace ZALRELIN.Device.iTunesRepair
             {
                 if (item.InstallLocation.Contains("Apple Application Support"))
                 {
-                    bool i64 = true;
+                    bool outside64 = true;
                     if (OSUtils.IsPlatformX64())
                     {
                         if (item.InstallLocation.Contains(@"\Program Files\Common Files\"))
                         {
-                            i64 = false;
+                            outside64 = false;
                         }
                     }
-                    if (!i64 && File.Exists(Path.Combine(item.InstallLocation, "CoreFoundation.dll")))
+                    if (!outside64 && File.Exists(Path.Combine(item.InstallLocation, "CoreFoundation.dll")))
                         result = true;
                 }
             }
