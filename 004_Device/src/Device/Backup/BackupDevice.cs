@@ -40,7 +40,7 @@ namespace ZALRELIN.Device.Backup
         private BookmarkManager bookmarkManager;
         private RecordingManager voiceMemoManager;
         private VoicemailManager voicemailManager;
-        private ReminderManager remindersMangaer;
+        private ReminderManager reminderManager;
         private AppDocumentManager appDocumentManager;
 
         private BrowserHistoryManager browserHistoryManager;
@@ -79,12 +79,12 @@ namespace ZALRELIN.Device.Backup
         #region IDevice 成员
         public bool Connect()
         {
-            return ((DeviceConnection)connection).BeginConnect(DeviceConnectionToStatus.Connected, IntPtr.Zero, ConnectionOptions.None, null, null).WaitDone();
+            return connection.BeginConnect(DeviceConnectionToStatus.Connected, IntPtr.Zero, ConnectionOptions.None, null, null).WaitDone();
         }
 
         public void DisConnect()
         {
-            ((DeviceConnection)connection).DisConnect(null, null);
+            connection.DisConnect(null, null);
         }
         public Bitmap GetScreenshot()
         {
@@ -250,7 +250,7 @@ namespace ZALRELIN.Device.Backup
 
         public IReminderManager ReminderManager
         {
-            get { if (this.remindersMangaer == null) this.remindersMangaer = new ReminderManager(this); return this.remindersMangaer; }
+            get { if (this.reminderManager == null) this.reminderManager = new ReminderManager(this); return this.reminderManager; }
         }
         public IAppDocumentManager AppDocumentManager
         {
