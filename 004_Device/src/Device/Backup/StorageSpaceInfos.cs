@@ -21,12 +21,12 @@ namespace ZALRELIN.Device.Backup
                 new StorageSpaceInfo(StoreMedium.ExternalCard, "ExternalCard");
         }
 
-        private void OnMousetedChanged()
+        private void OnMountedChanged()
         {
-            EventHandler temp = this.MountedChanged;
-            if (temp != null)
+            EventHandler handler = this.MountedChanged;
+            if (handler != null)
             {
-                temp(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
 
@@ -42,8 +42,8 @@ namespace ZALRELIN.Device.Backup
         {
             bool retval = false;
 
-            FileInfo archiveInfo = new FileInfo(device.Archive.FullName);
-            DriveInfo driveInfo = FindBackupDrive(archiveInfo.Directory);
+            FileInfo archiveFile = new FileInfo(device.Archive.FullName);
+            DriveInfo driveInfo = FindBackupDrive(archiveFile.Directory);
             if (driveInfo.IsReady)
             {
                 this.card.Available = driveInfo.AvailableFreeSpace;
@@ -104,12 +104,12 @@ namespace ZALRELIN.Device.Backup
             process.StartInfo.RedirectStandardOutput = true;
             process.StartInfo.UseShellExecute = false;
             process.Start();
-            string reader = process.StandardOutput.ReadToEnd();
+            string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
             process.Close();
-            if (!string.IsNullOrEmpty(reader))
+            if (!string.IsNullOrEmpty(output))
             {
-                string[] lines = reader.Split('\n');
+                string[] lines = output.Split('\n');
                 foreach(string line in lines)
                 {
                     string[] info = line.Split('\t');
