@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Backup.Archive
 {
     public class ArchiveInfo : ArchiveDirectoryInfo, IDisposable
     {
-        private const int DefaultComplressLevel = 5;
+        private const int DefaultCompressLevel = 5;
         private const long DefaultSegmentSize = -1;
         private FileAccess access;
         private string password;
@@ -17,12 +17,12 @@ namespace ZALRELIN.Device.Backup.Archive
         private long segmentSize;
 
         public ArchiveInfo(string path, FileAccess access)
-            : this(path, access, string.Empty, DefaultComplressLevel, DefaultSegmentSize)
+            : this(path, access, string.Empty, DefaultCompressLevel, DefaultSegmentSize)
         {
         }
 
         public ArchiveInfo(string path, FileAccess access, string password)
-            : this(path, access, password, DefaultComplressLevel, DefaultSegmentSize)
+            : this(path, access, password, DefaultCompressLevel, DefaultSegmentSize)
         {
         }
 
