@@ -75,9 +75,9 @@ namespace ZALRELIN.Device.Backup
                 saveFileName = PathUtils.ReplacePathInvalidChars(fileName, '_');
             }
 
-            Wallpaper photo = new Wallpaper(owner, saveFileName, category);
-            this.Add(photo);
-            return photo;
+            Wallpaper wallpaper = new Wallpaper(owner, saveFileName, category);
+            this.Add(wallpaper);
+            return wallpaper;
         }
 
         #endregion
@@ -90,10 +90,10 @@ namespace ZALRELIN.Device.Backup
             {
                 foreach (WallpaperRecord record in content.Items)
                 {
-                    Wallpaper photo = new Wallpaper(owner, record);
-                    ListAdd(photo);
+                    Wallpaper wallpaper = new Wallpaper(owner, record);
+                    ListAdd(wallpaper);
 
-                    photo.AcceptChanges();
+                    wallpaper.AcceptChanges();
                 }
             }
 
