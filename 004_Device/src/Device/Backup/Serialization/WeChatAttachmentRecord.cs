@@ -33,7 +33,7 @@ namespace ZALRELIN.Device.Backup.Serialization
         {
             string thumbpath = string.Empty;
             string folder = string.Empty;
-            string havechat = HashHelper.ComputeMD5(chatid, Encoding.UTF8, false);
+            string chatHash = HashHelper.ComputeMD5(chatid, Encoding.UTF8, false);
             switch (msgtype)
             {
                 case MsgType.Picture:
@@ -61,11 +61,11 @@ namespace ZALRELIN.Device.Backup.Serialization
             }
             if (!string.IsNullOrEmpty(FileName))
             {
-                this.Path = UnixPath.Combine("Documents", accdir, folder, havechat, FileName);
+                this.Path = UnixPath.Combine("Documents", accdir, folder, chatHash, FileName);
             }
             if (!string.IsNullOrEmpty(thumbpath))
             {
-                this.PreviewPath = UnixPath.Combine("Documents", accdir, folder, havechat, thumbpath);
+                this.PreviewPath = UnixPath.Combine("Documents", accdir, folder, chatHash, thumbpath);
             }
         }
 
