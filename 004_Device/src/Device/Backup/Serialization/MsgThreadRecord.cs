@@ -40,7 +40,7 @@ namespace ZALRELIN.Device.Backup.Serialization
         {
             get
             {
-                var record = new List<MsgNumberRecord>();
+                var records = new List<MsgNumberRecord>();
                 foreach (var item in numberInfos)
                 {
                     var nr = new MsgNumberRecord();
@@ -48,9 +48,9 @@ namespace ZALRELIN.Device.Backup.Serialization
                     nr.ContactName = item.ContactName;
                     nr.Country = item.Country;
                     nr.UnCanonNumber = item.UnCanonNumber;
-                    record.Add(nr);
+                    records.Add(nr);
                 }
-                return record.ToArray();
+                return records.ToArray();
             }
             set
             {
