@@ -36,7 +36,7 @@ namespace ZALRELIN.Device.Backup.Serialization
     }
     #endregion AlarmClock
 
-    #region AppManaer
+    #region AppManager
     class AppContent
     {
         [Obfuscation]
@@ -78,7 +78,7 @@ namespace ZALRELIN.Device.Backup.Serialization
         [Obfuscation]
         public string Value;
     }
-    #endregion APPManager
+    #endregion AppManager
 
     #region AppDataManager
     class AppDataItemRecord : FileMediaRecord
