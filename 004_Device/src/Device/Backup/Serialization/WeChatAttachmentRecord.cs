@@ -29,7 +29,7 @@ namespace ZALRELIN.Device.Backup.Serialization
         [Obfuscation(Feature = "renaming")]
         public string LocalThumb;
 
-        public void GetAttachmentInfo(string accdir, string chatid, int localid, MsgType msgtype, string extension)
+        public void SetAttachmentInfo(string accdir, string chatid, int localid, MsgType msgtype, string extension)
         {
             string thumbpath = string.Empty;
             string folder = string.Empty;
@@ -91,7 +91,7 @@ namespace ZALRELIN.Device.Backup.Serialization
             {
                 this.LocalThumb = UnixPath.ReplaceFileNameInvalidChars(thumbpath, ' ');
             }
-            this.GetAttachmentInfo(accdir, chatid, localid, msgtype, this.Extension);
+            this.SetAttachmentInfo(accdir, chatid, localid, msgtype, this.Extension);
         }
     }
 }
