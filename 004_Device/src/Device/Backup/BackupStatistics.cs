@@ -34,17 +34,17 @@ namespace ZALRELIN.Device.Backup
             {
                 foreach (IStatItem2 item in stat2.Stats)
                 {
-                    StatItem orgItem = (StatItem)this.stats.Find(item.Type);
-                    if (orgItem != null)
+                    StatItem ownItem = (StatItem)this.stats.Find(item.Type);
+                    if (ownItem != null)
                     {
-                        orgItem.Name = item.Name;
-                        orgItem.Count = item.Count;
-                        orgItem.Size = item.Size;
+                        ownItem.Name = item.Name;
+                        ownItem.Count = item.Count;
+                        ownItem.Size = item.Size;
                     }
                     else
                     {
-                        orgItem = new StatItem(item.Name, item.Type, item.Count, item.Size);
-                        this.stats.Add(orgItem);
+                        ownItem = new StatItem(item.Name, item.Type, item.Count, item.Size);
+                        this.stats.Add(ownItem);
                     }
                 }
             }
