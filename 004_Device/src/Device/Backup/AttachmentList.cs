@@ -43,7 +43,7 @@ namespace ZALRELIN.Device.Backup
         {
             foreach (IAttachment attachment in this)
             {
-                if (object.Equals(((IObjectIdKeyDataItem)attachment).Id, id))
+                if (object.Equals(attachment.Id, id))
                 {
                     return attachment;
                 }

@@ -115,7 +115,7 @@ namespace ZALRELIN.Device.Backup
             if (src is IBrowserHistory)
             {
                 IBrowserHistory h = (IBrowserHistory)src;
-                Title = ((IRenamableTitledObject)h).Title;
+                Title = h.Title;
                 Url = h.Url;
                 VisitTime = h.VisitTime;
                 VisitCount = h.VisitCount;

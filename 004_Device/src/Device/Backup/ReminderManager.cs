@@ -44,7 +44,7 @@ namespace ZALRELIN.Device.Backup
 		}
 		public int SyncVersion
 		{
-			get { return ((DataItemListInternal)remindersList).SyncVersion; }
+			get { return remindersList.SyncVersion; }
 		}
 		public MobileSyncSupports SyncSupports
 		{
@@ -54,7 +54,7 @@ namespace ZALRELIN.Device.Backup
 		{
 			remindersList.ListClear();
 			remindersList.SyncState = SyncState.Synced;
-			((DataItemListInternal)remindersList).IncVersion();
+			remindersList.IncVersion();
 			syncState = SyncState.Synced;
 
 			return new DummyAsyncTask(true, callback, userState);
@@ -104,7 +104,7 @@ namespace ZALRELIN.Device.Backup
 
 		public IAsyncTask LoadStat(SyncCompletedHandler completed, object userState)
 		{
-			return ((ReadSyncDataItemList<Reminder, IReminder>)remindersList).LoadStat(completed, userState);
+			return remindersList.LoadStat(completed, userState);
 		}
 	}
 }

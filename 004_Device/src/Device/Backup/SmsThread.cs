@@ -100,7 +100,7 @@ namespace ZALRELIN.Device.Backup
         public override void AcceptChanges()
         {
             base.AcceptChanges();
-            ((DataItemList<SmsItem, ISmsItem>)items).AcceptChanges();
+            items.AcceptChanges();
         }
 
         #endregion

@@ -50,7 +50,7 @@ namespace ZALRELIN.Device.Backup
 					}
 					else
 					{
-						return ((IMobileReadSync)this.callList).Load(completed, userState);
+						return this.callList.Load(completed, userState);
 					}
 				case PurposeOfPrepareSave.ClearAll:
 					return this.ClearAll(completed, userState);
