@@ -3,10 +3,6 @@ using ZALRELIN.Device.Backup.Serialization;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device.Base.Utility;
 
-using DevRepeatInterval = ZALRELIN.Device.ReminderRepeatType;
-using DevRepeatWeek = ZALRELIN.Device.ReminderRepeatWeekOfMonth;
-using DevPriorityLevel = ZALRELIN.Device.ReminderPriorityLevel;
-
 namespace ZALRELIN.Device.Backup
 {
 	class Reminder : DeviceObject<ReminderRecord>, IReminder
@@ -151,7 +147,7 @@ namespace ZALRELIN.Device.Backup
 			}
 		}
 
-		public DevRepeatInterval Repeat
+		public ReminderRepeatType Repeat
 		{
 			get
 			{
@@ -187,7 +183,7 @@ namespace ZALRELIN.Device.Backup
 			}
 		}
 
-		public DevRepeatWeek RepeatWeekOfMonth
+		public ReminderRepeatWeekOfMonth RepeatWeekOfMonth
 		{
 			get
 			{
@@ -211,7 +207,7 @@ namespace ZALRELIN.Device.Backup
 			}
 		}
 
-		public DevPriorityLevel Priority
+		public ReminderPriorityLevel Priority
 		{
 			get
 			{

@@ -4,8 +4,6 @@ using ZALRELIN.Device.Backup.Serialization;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device.Base.Utility;
 
-using DevReminder = ZALRELIN.Device.IReminder;
-
 namespace ZALRELIN.Device.Backup
 {
 	class ReminderManager : IReminderManager
