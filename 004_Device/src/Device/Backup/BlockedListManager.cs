@@ -98,10 +98,10 @@ namespace ZALRELIN.Device.Backup
                 {
                     foreach (var record in content.BlockedList)
                     {
-                        BlockedCallItem number = new BlockedCallItem(owner, record);
-                        if (number.Id > maxId) maxId = number.Id;
-                        this.ListAdd(number);
-                        number.AcceptChanges();
+                        BlockedCallItem item = new BlockedCallItem(owner, record);
+                        if (item.Id > maxId) maxId = item.Id;
+                        this.ListAdd(item);
+                        item.AcceptChanges();
                     }
                 }
                 return true;

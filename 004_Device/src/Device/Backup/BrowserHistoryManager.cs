@@ -243,14 +243,14 @@ namespace ZALRELIN.Device.Backup
             {
                 foreach (BrowserHistoryRecord record in content.Histories)
                 {
-                    BrowserHistory bookmark = new BrowserHistory(owner, record);
-                    if (bookmark.Id > maxId)
+                    BrowserHistory history = new BrowserHistory(owner, record);
+                    if (history.Id > maxId)
                     {
-                        maxId = bookmark.Id;
+                        maxId = history.Id;
                     }
-                    ListAdd(bookmark);
+                    ListAdd(history);
 
-                    bookmark.AcceptChanges();
+                    history.AcceptChanges();
                 }
             }
 

@@ -154,9 +154,9 @@ namespace ZALRELIN.Device.Backup
                 {
                     foreach (VoicemailRecord record in content.Voicemails)
                     {
-                        Voicemail Voicemail = new Voicemail(owner, record);
-                        ListAdd(Voicemail);
-                        Voicemail.AcceptChanges();
+                        Voicemail voicemail = new Voicemail(owner, record);
+                        ListAdd(voicemail);
+                        voicemail.AcceptChanges();
                         this.maxId = Math.Max(this.maxId, record.Id);
                     }
                 }

@@ -37,9 +37,9 @@ namespace ZALRELIN.Device.Backup
 			BookmarkContent content = this.owner.Device.FileManager.LoadPList<BookmarkContent>(BookmarkListName);
 			if( content != null )
 			{
-				foreach( BookmarkRecord schedule in content.Bookmarks )
+				foreach( BookmarkRecord record in content.Bookmarks )
 				{
-					Bookmark item = new Bookmark(this.owner, schedule);
+					Bookmark item = new Bookmark(this.owner, record);
 					if( item.Id > this.maxId )
 						maxId = item.Id;
 					this.ListAdd(item);

@@ -25,10 +25,10 @@ namespace ZALRELIN.Device.Backup
 
 		public CalendarAttendeeItem Find(int id)
 		{
-			foreach( CalendarAttendeeItem reminder in this )
+			foreach( CalendarAttendeeItem attendee in this )
 			{
-				if( reminder.Id == id )
-					return reminder;
+				if( attendee.Id == id )
+					return attendee;
 			}
 			return null;
 		}
