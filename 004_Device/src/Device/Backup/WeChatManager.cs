@@ -289,12 +289,12 @@ namespace ZALRELIN.Device.Backup
 
         public WeChatContactItem Find(string userName)
         {
-            foreach (IWeChatContactItem thread in this)
+            foreach (IWeChatContactItem item in this)
             {
-                WeChatContactItem WeChatContact = (WeChatContactItem)thread;
-                if (WeChatContact.UserName.Equals(userName, StringComparison.InvariantCultureIgnoreCase))
+                WeChatContactItem contact = (WeChatContactItem)item;
+                if (contact.UserName.Equals(userName, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    return WeChatContact;
+                    return contact;
                 }
 
             }
@@ -308,9 +308,9 @@ namespace ZALRELIN.Device.Backup
 
         public WeChatContactItem Add(string wechatid, string userName, WechatContactType type, int flag, string encodename)
         {
-            WeChatContactItem thread = new WeChatContactItem(wechatManager, wechatid, userName, type, flag, encodename);
-            this.Add(thread);
-            return thread;
+            WeChatContactItem contact = new WeChatContactItem(wechatManager, wechatid, userName, type, flag, encodename);
+            this.Add(contact);
+            return contact;
         }
 
         IWeChatContactItem IWeChatContactItemList.Add(string wechatid, string userName, WechatContactType type, int flag, string encodename)

@@ -668,14 +668,14 @@ namespace ZALRELIN.Device.Backup
 
         public void Assign(object source)
         {
-            IWeChatContactItem dst = source as IWeChatContactItem;
-            if (dst != null)
+            IWeChatContactItem contact = source as IWeChatContactItem;
+            if (contact != null)
             {
-                this.WeChatId = dst.WeChatId;
-                this.UserName = dst.UserName;
-                this.Type = dst.Type;
-                this.CertificationFlag = dst.CertificationFlag;
-                this.EncodeUserName = dst.EncodeUserName;
+                this.WeChatId = contact.WeChatId;
+                this.UserName = contact.UserName;
+                this.Type = contact.Type;
+                this.CertificationFlag = contact.CertificationFlag;
+                this.EncodeUserName = contact.EncodeUserName;
             }
         }
 
