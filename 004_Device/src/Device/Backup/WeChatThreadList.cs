@@ -135,14 +135,14 @@ namespace ZALRELIN.Device.Backup
             this.thread = thread;
         }
 
-        public IWeChatMsgItem Find(long servierid)
+        public IWeChatMsgItem Find(long serverId)
         {
             using (var enm = this.GetEnumerator())
             {
                 while (enm.MoveNext())
                 {
                     WeChatMsgItem msg = enm.Current as WeChatMsgItem;
-                    if (msg.ServerId == servierid)
+                    if (msg.ServerId == serverId)
                         return msg;
                 }
             }

@@ -20,23 +20,23 @@ namespace ZALRELIN.Device.Backup
 			this.attendees = new CalendarAttendeeList();
 		}
 
-		public CalendarEvent(CalendarManager manager, CalendarEventRecord recoder)
+		public CalendarEvent(CalendarManager manager, CalendarEventRecord record)
 			: this(manager)
 		{
-			this.Record = recoder;
-			this.duration = TimeSpan.FromSeconds(recoder.Duration);
+			this.Record = record;
+			this.duration = TimeSpan.FromSeconds(record.Duration);
 
-			if( recoder.Reminders != null )
+			if( record.Reminders != null )
 			{
-				foreach( CalendarEventRecord.ReminderRecord reminder in recoder.Reminders )
+				foreach( CalendarEventRecord.ReminderRecord reminder in record.Reminders )
 				{
 					this.reminders.Add(new CalendarReminderItem(reminder.Id, reminder.Minutes));
 				}
 			}
 
-			if( recoder.Attendees != null )
+			if( record.Attendees != null )
 			{
-				foreach( CalendarEventRecord.AttendeeRecord attendee in recoder.Attendees )
+				foreach( CalendarEventRecord.AttendeeRecord attendee in record.Attendees )
 				{
 					this.attendees.Add(new CalendarAttendeeItem(attendee.Id, attendee.Name, attendee.Email));
 				}

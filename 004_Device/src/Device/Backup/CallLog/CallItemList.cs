@@ -36,16 +36,16 @@ namespace ZALRELIN.Device.Backup
             ListClear();
             maxId = 0;
 
-            CalllogContent contentt = owner.Device.FileManager.LoadPList<CalllogContent>(CallListName);
-            if (contentt != null)
+            CalllogContent content = owner.Device.FileManager.LoadPList<CalllogContent>(CallListName);
+            if (content != null)
             {
-                if (contentt.Calllog != null)
+                if (content.Calllog != null)
                 {
                     // Call types from non-Apple devices of unknown platform use a different encoding.
                     bool convertCallType = owner.Device.DeviceInfo.OriginalOSPlatform == MobilePlatformID.Unknown
                         && !String.Equals(owner.Device.DeviceInfo.Manufacturer, "Apple", StringComparison.OrdinalIgnoreCase);
 
-                    foreach (CalllogRecord record in contentt.Calllog)
+                    foreach (CalllogRecord record in content.Calllog)
                     {
                         if (convertCallType)
                         {
