@@ -44,7 +44,7 @@ namespace ZALRELIN.Device.Backup
             get { return labelList; }
         }
 
-        public ContactCapacitabilities Capacitabibities
+        public ContactCapacitabilities Capacitabilities
         {
             get { return ContactCapacitabilities.All; }
         }

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Backup
 	{
 		BackupDevice device;
 
-		const SmsCapacitabilities capacitities =
+		const SmsCapacitabilities capacitabilities =
 			SmsCapacitabilities.NeedSaveThreadOperation |
 			SmsCapacitabilities.NewThreadCanSave ;
 
@@ -106,7 +106,7 @@ namespace ZALRELIN.Device.Backup
 		}
 		public SmsCapacitabilities Capacitabilities
 		{
-			get { return SMSManager.capacitities; }
+			get { return SMSManager.capacitabilities; }
 		}
 
 		#endregion
