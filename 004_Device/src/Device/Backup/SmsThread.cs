@@ -51,7 +51,7 @@ namespace ZALRELIN.Device.Backup
             get { return this.owner; }
         }
 
-        public bool isFiltered
+        public bool IsFiltered
         {
             get { return this.Record.IsFiltered; }
             internal set { this.Record.IsFiltered = value; }
