@@ -40,22 +40,22 @@ namespace ZALRELIN.Device.Backup
 
         public virtual void Assign(object source)
         {
-            var c = source as IMsgThread;
-            if (c != null)
+            var thread = source as IMsgThread;
+            if (thread != null)
             {
-                this.Snippet = c.Snippet;
-                this.Time = c.Time;
-                this.DisplayName = c.DisplayName;
-                this.MessageCount = c.MessageCount;
-                this.ChatName = c.ChatName;
-                this.ChatType = c.ChatType;
-                this.NumberInfos.Assign(c.NumberInfos);
+                this.Snippet = thread.Snippet;
+                this.Time = thread.Time;
+                this.DisplayName = thread.DisplayName;
+                this.MessageCount = thread.MessageCount;
+                this.ChatName = thread.ChatName;
+                this.ChatType = thread.ChatType;
+                this.NumberInfos.Assign(thread.NumberInfos);
             }
-            var c2 = source as IMsgThread2;
-            if (c2 != null)
+            var thread2 = source as IMsgThread2;
+            if (thread2 != null)
             {
-                this.ChatIcon = c2.ChatIcon;
-                this.Hidden = c2.Hidden;
+                this.ChatIcon = thread2.ChatIcon;
+                this.Hidden = thread2.Hidden;
             }
         }
 

@@ -46,24 +46,24 @@ namespace ZALRELIN.Device.Backup
 		}
 		public void Assign(object source)
 		{
-			ISmsItem le = source as ISmsItem;
-			if(le != null)
+			ISmsItem item = source as ISmsItem;
+			if(item != null)
 			{
-				this.Number = le.Number;
-				this.Body = le.Body;
-				this.Time = le.Time;
-				this.Subject = le.Subject;
-				this.SmsType = le.SmsType;
-				this.SendState = le.SendState;
-				this.Read = le.Read;
-				this.Locked = le.Locked;
+				this.Number = item.Number;
+				this.Body = item.Body;
+				this.Time = item.Time;
+				this.Subject = item.Subject;
+				this.SmsType = item.SmsType;
+				this.SendState = item.SendState;
+				this.Read = item.Read;
+				this.Locked = item.Locked;
 			}
-			IIOSSmsItem iosi = source as IIOSSmsItem;
-			if(iosi != null)
+			IIOSSmsItem iosItem = source as IIOSSmsItem;
+			if(iosItem != null)
 			{
-				this.UID = iosi.UID;
-				this.MimeType = iosi.MimeType;
-				this.Payload = iosi.Payload;
+				this.UID = iosItem.UID;
+				this.MimeType = iosItem.MimeType;
+				this.Payload = iosItem.Payload;
 			}
 		}
 
