@@ -55,8 +55,7 @@ namespace ZALRELIN.Device.Backup
             //只要没有同步，就需要执行同步任务；
             this.threads.SyncState = SyncState.Loading;
             MultiAsyncTask task = new MultiAsyncTask(completed, userState);
-            AsyncTask threadsLoadTask = this.threads.GetLoadTask(null, userState);
-            task.Add(threadsLoadTask);
+            task.Add(this.threads.GetLoadTask(null, userState));
             task.Add(this.contacts.GetLoadTask(null, userState));
             task.Start();
 
