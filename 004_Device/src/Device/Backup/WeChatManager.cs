@@ -170,7 +170,7 @@ namespace ZALRELIN.Device.Backup
     class WeChatAccount : IWeChatAccount
     {
         string wechatid;
-        string wechatnumber;
+        string phonenumber;
         string wechatname;
         string headimage;
 
@@ -197,11 +197,11 @@ namespace ZALRELIN.Device.Backup
         {
             get
             {
-                return wechatnumber;
+                return phonenumber;
             }
             set
             {
-                wechatnumber = value;
+                phonenumber = value;
             }
         }
 
