@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.Backup
 {
 	class CalendarEventList : ReadWriteSyncItemList<CalendarEvent, ICalendarEvent>, ICalendarEventList
 	{
-		private const string CalendarListName = "CalendarEvent.list";
+		private const string CalendarEventListName = "CalendarEvent.list";
 
 		private CalendarManager owner;
 		private int maxId;
@@ -20,7 +20,7 @@ namespace ZALRELIN.Device.Backup
 			CalendarEventContent content = new CalendarEventContent();
 
 			content.Events = this.GetRecords<CalendarEventRecord>();
-			bool ret = this.owner.Device.FileManager.SavePList(CalendarListName, content);
+			bool ret = this.owner.Device.FileManager.SavePList(CalendarEventListName, content);
 			if( ret )
 				this.AcceptChanges();
 			return ret;
@@ -29,7 +29,7 @@ namespace ZALRELIN.Device.Backup
 		protected override bool OnLoad(AsyncTask task, object userState)
 		{
 			this.ListClear();
-			CalendarEventContent content = this.owner.Device.FileManager.LoadPList<CalendarEventContent>(CalendarListName);
+			CalendarEventContent content = this.owner.Device.FileManager.LoadPList<CalendarEventContent>(CalendarEventListName);
 			if( content != null )
 			{
 				foreach( CalendarEventRecord calendarEvent in content.Events )
