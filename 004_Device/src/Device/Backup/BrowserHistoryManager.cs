@@ -115,7 +115,7 @@ namespace ZALRELIN.Device.Backup
             if (src is IBrowserHistory)
             {
                 IBrowserHistory h = (IBrowserHistory)src;
-                Title = ((IRenamableTitledObject)h).Title;
+                Title = h.Title;
                 Url = h.Url;
                 VisitTime = h.VisitTime;
                 VisitCount = h.VisitCount;
@@ -243,14 +243,14 @@ namespace ZALRELIN.Device.Backup
             {
                 foreach (BrowserHistoryRecord record in content.Histories)
                 {
-                    BrowserHistory bookmark = new BrowserHistory(owner, record);
-                    if (bookmark.Id > maxId)
+                    BrowserHistory history = new BrowserHistory(owner, record);
+                    if (history.Id > maxId)
                     {
-                        maxId = bookmark.Id;
+                        maxId = history.Id;
                     }
-                    ListAdd(bookmark);
+                    ListAdd(history);
 
-                    bookmark.AcceptChanges();
+                    history.AcceptChanges();
                 }
             }
 

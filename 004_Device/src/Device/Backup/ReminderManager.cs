@@ -4,8 +4,6 @@ using ZALRELIN.Device.Backup.Serialization;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device.Base.Utility;
 
-using DevReminder = ZALRELIN.Device.IReminder;
-
 namespace ZALRELIN.Device.Backup
 {
 	class ReminderManager : IReminderManager
@@ -44,7 +42,7 @@ namespace ZALRELIN.Device.Backup
 		}
 		public int SyncVersion
 		{
-			get { return ((DataItemListInternal)remindersList).SyncVersion; }
+			get { return remindersList.SyncVersion; }
 		}
 		public MobileSyncSupports SyncSupports
 		{
@@ -54,7 +52,7 @@ namespace ZALRELIN.Device.Backup
 		{
 			remindersList.ListClear();
 			remindersList.SyncState = SyncState.Synced;
-			((DataItemListInternal)remindersList).IncVersion();
+			remindersList.IncVersion();
 			syncState = SyncState.Synced;
 
 			return new DummyAsyncTask(true, callback, userState);
@@ -104,7 +102,7 @@ namespace ZALRELIN.Device.Backup
 
 		public IAsyncTask LoadStat(SyncCompletedHandler completed, object userState)
 		{
-			return ((ReadSyncDataItemList<Reminder, IReminder>)remindersList).LoadStat(completed, userState);
+			return remindersList.LoadStat(completed, userState);
 		}
 	}
 }

@@ -55,8 +55,7 @@ namespace ZALRELIN.Device.Backup
             //只要没有同步，就需要执行同步任务；
             this.threads.SyncState = SyncState.Loading;
             MultiAsyncTask task = new MultiAsyncTask(completed, userState);
-            AsyncTask threadsLoadTask = this.threads.GetLoadTask(null, userState);
-            task.Add(threadsLoadTask);
+            task.Add(this.threads.GetLoadTask(null, userState));
             task.Add(this.contacts.GetLoadTask(null, userState));
             task.Start();
 
@@ -171,7 +170,7 @@ namespace ZALRELIN.Device.Backup
     class WeChatAccount : IWeChatAccount
     {
         string wechatid;
-        string wechatnumber;
+        string phonenumber;
         string wechatname;
         string headimage;
 
@@ -198,11 +197,11 @@ namespace ZALRELIN.Device.Backup
         {
             get
             {
-                return wechatnumber;
+                return phonenumber;
             }
             set
             {
-                wechatnumber = value;
+                phonenumber = value;
             }
         }
 
@@ -289,12 +288,12 @@ namespace ZALRELIN.Device.Backup
 
         public WeChatContactItem Find(string userName)
         {
-            foreach (IWeChatContactItem thread in this)
+            foreach (IWeChatContactItem item in this)
             {
-                WeChatContactItem WeChatContact = (WeChatContactItem)thread;
-                if (WeChatContact.UserName.Equals(userName, StringComparison.InvariantCultureIgnoreCase))
+                WeChatContactItem contact = (WeChatContactItem)item;
+                if (contact.UserName.Equals(userName, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    return WeChatContact;
+                    return contact;
                 }
 
             }
@@ -308,9 +307,9 @@ namespace ZALRELIN.Device.Backup
 
         public WeChatContactItem Add(string wechatid, string userName, WechatContactType type, int flag, string encodename)
         {
-            WeChatContactItem thread = new WeChatContactItem(wechatManager, wechatid, userName, type, flag, encodename);
-            this.Add(thread);
-            return thread;
+            WeChatContactItem contact = new WeChatContactItem(wechatManager, wechatid, userName, type, flag, encodename);
+            this.Add(contact);
+            return contact;
         }
 
         IWeChatContactItem IWeChatContactItemList.Add(string wechatid, string userName, WechatContactType type, int flag, string encodename)
