@@ -52,9 +52,9 @@ namespace ZALRELIN.Device.Backup
             {
                 foreach (RecordingMediaRecord element in content.Recordings)
                 {
-                    RecordingMedia song = new RecordingMedia(this, element);
-                    recordings.ListAdd(song);
-                    song.AcceptChanges();
+                    RecordingMedia recording = new RecordingMedia(this, element);
+                    recordings.ListAdd(recording);
+                    recording.AcceptChanges();
                 }
             }
 

@@ -53,9 +53,9 @@ namespace ZALRELIN.Device.Backup
             {
                 foreach (RingtoneRecord element in content.Ringtones)
                 {
-                    Ringtone video = new Ringtone(this, element);
-                    ringtones.ListAdd(video);
-                    video.AcceptChanges();
+                    Ringtone ringtone = new Ringtone(this, element);
+                    ringtones.ListAdd(ringtone);
+                    ringtone.AcceptChanges();
                 }
             }
 

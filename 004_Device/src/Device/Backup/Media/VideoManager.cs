@@ -200,10 +200,10 @@ namespace ZALRELIN.Device.Backup
             get { return this.CameraFolder; }
         }
 
-        public VideoFolder Find(MediaFolderCategory id)
+        public VideoFolder Find(MediaFolderCategory category)
         {
             foreach (VideoFolder folder in this)
-                if (folder.Category == id)
+                if (folder.Category == category)
                     return folder;
             return null;
         }
@@ -229,8 +229,8 @@ namespace ZALRELIN.Device.Backup
             {
                 long size = 0;
                 foreach (IVideoFolder folder in this)
-                    foreach (Video song in folder.Items)
-                        size += song.Size;
+                    foreach (Video video in folder.Items)
+                        size += video.Size;
                 return size;
             }
         }
@@ -319,11 +319,11 @@ namespace ZALRELIN.Device.Backup
         public IVideo Add(string destFileName, MediaCategoryType category)
         {
             string fullName = UnixPath.Combine(this.folder.Path, PathUtils.ReplaceFileNameInvalidChars(destFileName));
-            Video song = new Video(this.folder, ++maxId, fullName, category);
-            song.StoreMedium = folder.StoreMedium;
+            Video video = new Video(this.folder, ++maxId, fullName, category);
+            video.StoreMedium = folder.StoreMedium;
 
-            base.Add(song);
-            return song;
+            base.Add(video);
+            return video;
         }
 
         protected override void OnItemChanged(DataItemChangeEventArgs e)
