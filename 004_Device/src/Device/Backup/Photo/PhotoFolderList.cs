@@ -36,8 +36,7 @@ namespace ZALRELIN.Device.Backup{
 
 		public PhotoFolder CameraFolder{
 			get{
-				foreach (IPhotoFolder f in this) {
-                    PhotoFolder folder = (PhotoFolder)f;
+				foreach (PhotoFolder folder in this) {
                     if (folder.Category == MediaFolderCategory.Camera) {
                         return folder;
                     }
@@ -56,10 +55,9 @@ namespace ZALRELIN.Device.Backup{
 				return this.CameraFolder;
 			}
 		}
-        public PhotoFolder Find(MediaFolderCategory id) {
-            foreach (IPhotoFolder f in this) {
-                PhotoFolder folder = (PhotoFolder)f;
-                if (folder.Category == id) {
+        public PhotoFolder Find(MediaFolderCategory category) {
+            foreach (PhotoFolder folder in this) {
+                if (folder.Category == category) {
                     return folder;
                 }
             }
@@ -76,13 +74,13 @@ namespace ZALRELIN.Device.Backup{
 		}
 		public long TotalSize {
             get {
-                long d = 0;
+                long size = 0;
                 foreach (IPhotoFolder folder in this) {
                     foreach (Photo p in folder.Items) {
-                        d += p.Size;
+                        size += p.Size;
                     }
                 }
-                return d;
+                return size;
             }
         }
 		#endregion

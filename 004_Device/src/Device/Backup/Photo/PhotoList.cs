@@ -15,8 +15,8 @@ namespace ZALRELIN.Device.Backup{
 		#region IPhotoList Members
     
 		public IPhoto Add(string destFileName) {
-			DateTime d = DateTime.Now;
-            return this.Add(destFileName, MediaType.Photo, d, d);
+			DateTime now = DateTime.Now;
+            return this.Add(destFileName, MediaType.Photo, now, now);
 	    }
 		public IPhoto Add(string destFileName, MediaType mediaType, DateTime createTime, DateTime modifiedTime) {
 			string fullName = UnixPath.Combine(this.folder.Path, 

@@ -75,11 +75,11 @@ namespace ZALRELIN.Device.Backup{
                 folderInfo.Items = folder.Items.GetRecords<PhotoRecord>();
 			}
 
-			bool b = device.FileManager.SavePList(PhotoListName, content);
-			if(b) {
+			bool saved = device.FileManager.SavePList(PhotoListName, content);
+			if(saved) {
 				this.folders.AcceptChanges();
 			}
-			return b;
+			return saved;
 		}
 		protected override bool OnClear(AsyncTask task, object userState){
 			folders.ListClear();
