@@ -39,21 +39,21 @@ namespace ZALRELIN.Device.Backup {
 
         protected override bool OnLoad(AsyncTask task, object userState) {
             this.musicList.ListClear();
-            Serialization.MusicContent rc = this.device.FileManager.LoadPList<Serialization.MusicContent>(MusicListFileName);
-            if(rc != null) {
-                foreach(Serialization.AudioRecord record in rc.Musics) {
-                    Music m = new Music(this, record);
-                    musicList.ListAdd(m);
-                    m.AcceptChanges();
+            Serialization.MusicContent content = this.device.FileManager.LoadPList<Serialization.MusicContent>(MusicListFileName);
+            if(content != null) {
+                foreach(Serialization.AudioRecord record in content.Musics) {
+                    Music music = new Music(this, record);
+                    musicList.ListAdd(music);
+                    music.AcceptChanges();
                 }
             }
             return true;
         }
 
         protected override bool OnSave(AsyncTask task, object userState) {
-            Serialization.MusicContent rc = new Serialization.MusicContent();
-            rc.Musics = this.musicList.GetRecords<Serialization.AudioRecord>();
-            bool ret = this.device.FileManager.SavePList(MusicListFileName, rc);
+            Serialization.MusicContent content = new Serialization.MusicContent();
+            content.Musics = this.musicList.GetRecords<Serialization.AudioRecord>();
+            bool ret = this.device.FileManager.SavePList(MusicListFileName, content);
             if(ret) {
                 musicList.AcceptChanges();
             }

@@ -307,11 +307,11 @@ namespace ZALRELIN.Device.Backup{
             PlaylistContent content = new PlaylistContent();
             content.Playlists = this.GetRecords<PlaylistRecord>();
 
-			bool b = device.FileManager.SavePList(PlayListName, content);
-			if(b) {
+			bool saved = device.FileManager.SavePList(PlayListName, content);
+			if(saved) {
 				this.AcceptChanges();
 			}
-			return b;
+			return saved;
         }
 
 		#region IPlaylists Members
