@@ -15,8 +15,8 @@ namespace ZALRELIN.Device.Backup {
         #region IMobileNotesManager 成员
 
         public IAsyncTask Load(SyncCompletedHandler completed, object userState) {
-            ((Base.ReadSyncDataItemList<NoteFolder, INoteFolder>)folders).SyncState = SyncState.Syncing;
-            AsyncTask task = ((Base.ReadSyncDataItemList<NoteFolder, INoteFolder>)folders).GetLoadTask(completed, userState);
+            folders.SyncState = SyncState.Syncing;
+            AsyncTask task = folders.GetLoadTask(completed, userState);
             task.Start();
             return task;
         }
@@ -26,7 +26,7 @@ namespace ZALRELIN.Device.Backup {
         }
 
         public Int32 SyncVersion {
-            get { return ((DataItemListInternal)folders).SyncVersion; }
+            get { return folders.SyncVersion; }
         }
         public MobileSyncSupports SyncSupports {
             get {
@@ -34,9 +34,9 @@ namespace ZALRELIN.Device.Backup {
             }
         }
         public IAsyncTask ClearAll(SyncCompletedHandler callback, object userState) {
-            ((DataItemList<NoteFolder, INoteFolder>)folders).ListClear();
-            ((Base.ReadSyncDataItemList<NoteFolder, INoteFolder>)folders).SyncState = SyncState.Success;
-            ((DataItemListInternal)folders).IncVersion();
+            folders.ListClear();
+            folders.SyncState = SyncState.Success;
+            folders.IncVersion();
             return new DummyAsyncTask(true, callback, userState);
         }
         public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState) {
