@@ -35,8 +35,8 @@ namespace ZALRELIN.Device.Backup {
         }
 
         protected override bool OnSave(AsyncTask task, object userState) {
-            NotesContent ct = new NotesContent();
-            ct.Folders = GetRecords<NoteFolderRecord>();
+            NotesContent content = new NotesContent();
+            content.Folders = GetRecords<NoteFolderRecord>();
             foreach(NoteFolder folder in this) {
                 folder.Record.Items = folder.Items.GetRecords<NoteItemRecord>();
                 foreach(NoteItem item in folder.Items) {
@@ -44,7 +44,7 @@ namespace ZALRELIN.Device.Backup {
                 }
             }
 
-            bool ret = this.owner.Device.FileManager.SavePList(NotesListName, ct);
+            bool ret = this.owner.Device.FileManager.SavePList(NotesListName, content);
 
             if(ret) {
                 this.AcceptChanges();
@@ -60,14 +60,14 @@ namespace ZALRELIN.Device.Backup {
 
         protected override bool OnLoad(AsyncTask task, object userState) {
             this.ListClear();
-            NotesContent ct = this.owner.Device.FileManager.LoadPList<Serialization.NotesContent>(NotesListName);
-            if(ct != null && ct.Folders != null) {
-                foreach(NoteFolderRecord record in ct.Folders) {
+            NotesContent content = this.owner.Device.FileManager.LoadPList<Serialization.NotesContent>(NotesListName);
+            if(content != null && content.Folders != null) {
+                foreach(NoteFolderRecord record in content.Folders) {
                     NoteFolder folder = new NoteFolder(owner, record);
                     this.ListAdd(folder);
 
-                    foreach(NoteItemRecord ir in record.Items) {
-                        NoteItem item = new NoteItem(folder, ir);
+                    foreach(NoteItemRecord itemRecord in record.Items) {
+                        NoteItem item = new NoteItem(folder, itemRecord);
                         folder.Items.ListAdd(item);
                         item.AcceptChanges();
                     }

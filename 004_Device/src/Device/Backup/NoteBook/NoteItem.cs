@@ -24,10 +24,10 @@ namespace ZALRELIN.Device.Backup {
 
             attachments = new NoteAttachmentList(this);
             if(record.Attachments != null)
-                foreach(NoteAttachmentRecord attr in record.Attachments) {
-                    NoteAttachment att = new NoteAttachment(this, attr);
-                    attachments.ListAdd(att);
-                    att.AcceptChanges();
+                foreach(NoteAttachmentRecord attachmentRecord in record.Attachments) {
+                    NoteAttachment attachment = new NoteAttachment(this, attachmentRecord);
+                    attachments.ListAdd(attachment);
+                    attachment.AcceptChanges();
                 }
         }
 
