@@ -129,7 +129,7 @@ namespace ZALRELIN.Device.Backup
 
         public AppAttributes AppAttributes
         {
-            get { return 0; }
+            get { return AppAttributes.None; }
         }
 
         public IDictionary<string, string> Permissions

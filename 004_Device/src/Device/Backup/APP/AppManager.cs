@@ -55,7 +55,7 @@ namespace ZALRELIN.Device.Backup
 
         #region IAppListTrans 成员
 
-        public IAsyncTask TransferAppList(IMobileDevice destDevice, List<IDeviceAppItem> srcAppList, SyncAppListHandle callbackFailedHandle, SyncCompletedHandler complted, object userstate)
+        public IAsyncTask TransferAppList(IMobileDevice destDevice, List<IDeviceAppItem> srcAppList, SyncAppListHandle callbackFailedHandle, SyncCompletedHandler completed, object userState)
         {
             throw new NotSupportedException();
         }
