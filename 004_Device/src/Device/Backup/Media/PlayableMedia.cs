@@ -18,13 +18,13 @@ namespace ZALRELIN.Device.Backup {
         public override void Assign(object source) {
             base.Assign(source);
 
-            IPlayableMedia aud = source as IPlayableMedia;
-            if (aud != null) {
-                Record.Duration = aud.Duration;
-                Record.Artist = aud.Artist;
-                Record.Album = aud.Album;
-                Record.Genre = aud.Genre;
-                Record.Year = aud.Year;
+            IPlayableMedia playable = source as IPlayableMedia;
+            if (playable != null) {
+                Record.Duration = playable.Duration;
+                Record.Artist = playable.Artist;
+                Record.Album = playable.Album;
+                Record.Genre = playable.Genre;
+                Record.Year = playable.Year;
             }
         }
 
