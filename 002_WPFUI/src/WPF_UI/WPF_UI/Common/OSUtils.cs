@@ -89,23 +89,23 @@ namespace ZALRELIN.Common
         {
             SYSTEM_INFO sysInfo = new SYSTEM_INFO();
 
-            bool bits = false; // 1 = 64-bit,  0 = 32-bit
+            bool isX64 = false; // 1 = 64-bit,  0 = 32-bit
             // WinXP X64 Edition
             GetNativeSystemInfo(ref sysInfo);
 
             switch (sysInfo.wProcessorArchitecture)
             {
                 case (int)PROCESSOR_ARCHITECTURE_AMD64:
-                    bits = true;
+                    isX64 = true;
                     break;
                 case (int)PROCESSOR_ARCHITECTURE_IA64:
-                    bits = true;
+                    isX64 = true;
                     break;
                 default:
-                    bits = false;
+                    isX64 = false;
                     break;
             }
-            return bits;
+            return isX64;
         }
 
         public static bool IsAdminUser
@@ -143,12 +143,12 @@ namespace ZALRELIN.Common
                 {
                     var ptr = GetProcAddress(moduleHandle, "RtlGetVersion");
 
-                    var femethod = Marshal.GetDelegateForFunctionPointer(ptr, typeof(RtlGetVersion)) as RtlGetVersion;
-                    if (femethod != null)
+                    var rtlGetVersion = Marshal.GetDelegateForFunctionPointer(ptr, typeof(RtlGetVersion)) as RtlGetVersion;
+                    if (rtlGetVersion != null)
                     {
                         OSVERSIONINFOEX versionInfo = new OSVERSIONINFOEX();
                         versionInfo.dwOSVersionInfoSize = (uint)Marshal.SizeOf(versionInfo);
-                        if (femethod(ref versionInfo) == 0) //Success--0
+                        if (rtlGetVersion(ref versionInfo) == 0) //Success--0
                         {
                             osVersion = new OperatingSystem((PlatformID)versionInfo.dwPlatformId,
                                 new Version((int)versionInfo.dwMajorVersion, (int)versionInfo.dwMinorVersion,
