@@ -181,23 +181,23 @@ namespace ZALRELIN.iTunesApp
                     Loger.WriteLine("srcMobile path: " + srcmobile, LogerLevel.Error);
                 }
 
-                string soursRourt = System.IO.Path.Combine(itunesAppPath, "CFNetwork.resources");
-                string destRourt = System.IO.Path.Combine(appSupportPath, "CFNetwork.resources");
-                if (!Directory.Exists(System.IO.Path.Combine(appSupportPath, "CFNetwork.resources")) && Directory.Exists(soursRourt))
+                string srcCFNetworkRes = System.IO.Path.Combine(itunesAppPath, "CFNetwork.resources");
+                string destCFNetworkRes = System.IO.Path.Combine(appSupportPath, "CFNetwork.resources");
+                if (!Directory.Exists(System.IO.Path.Combine(appSupportPath, "CFNetwork.resources")) && Directory.Exists(srcCFNetworkRes))
                 {
-                    copied &= CopyiTunesAppDir(soursRourt, destRourt);
+                    copied &= CopyiTunesAppDir(srcCFNetworkRes, destCFNetworkRes);
                 }
-                string soursRourt2 = System.IO.Path.Combine(itunesAppPath, "Foundation.resources");
-                string destRourt2 = System.IO.Path.Combine(appSupportPath, "Foundation.resources");
-                if (!Directory.Exists(destRourt2) && Directory.Exists(soursRourt2))
+                string srcFoundationRes = System.IO.Path.Combine(itunesAppPath, "Foundation.resources");
+                string destFoundationRes = System.IO.Path.Combine(appSupportPath, "Foundation.resources");
+                if (!Directory.Exists(destFoundationRes) && Directory.Exists(srcFoundationRes))
                 {
-                    copied &= CopyiTunesAppDir(soursRourt2, destRourt2);
+                    copied &= CopyiTunesAppDir(srcFoundationRes, destFoundationRes);
                 }
-                string soursRourt3 = System.IO.Path.Combine(itunesAppPath, "CoreFoundation.resources");
-                string destRourt3 = System.IO.Path.Combine(appSupportPath, "CoreFoundation.resources");
-                if (!Directory.Exists(System.IO.Path.Combine(appSupportPath, "CoreFoundation.resources")) && Directory.Exists(soursRourt3))
+                string srcCoreFoundationRes = System.IO.Path.Combine(itunesAppPath, "CoreFoundation.resources");
+                string destCoreFoundationRes = System.IO.Path.Combine(appSupportPath, "CoreFoundation.resources");
+                if (!Directory.Exists(System.IO.Path.Combine(appSupportPath, "CoreFoundation.resources")) && Directory.Exists(srcCoreFoundationRes))
                 {
-                    copied &= CopyiTunesAppDir(soursRourt3, destRourt3);
+                    copied &= CopyiTunesAppDir(srcCoreFoundationRes, destCoreFoundationRes);
                 }
 
 
