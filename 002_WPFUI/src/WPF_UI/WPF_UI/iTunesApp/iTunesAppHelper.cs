@@ -567,23 +567,23 @@ namespace ZALRELIN.iTunesApp
 
         static bool CheckPCAppleMobileServiceInstall()
         {
-            string strcommform = Environment.GetEnvironmentVariable("CommonProgramFiles");
+            string commonProgramFiles = Environment.GetEnvironmentVariable("CommonProgramFiles");
 
             if (OSUtils.IsPlatformX64())
             {
-                strcommform = Environment.GetEnvironmentVariable("CommonProgramFiles(x86)");
+                commonProgramFiles = Environment.GetEnvironmentVariable("CommonProgramFiles(x86)");
             }
 
-            if (!string.IsNullOrEmpty(strcommform))
+            if (!string.IsNullOrEmpty(commonProgramFiles))
             {
-                string str_apple_fiber = Path.Combine(strcommform, "Apple\\Mobile Device Support\\AppleMobileBackup_main.dll");
-                string str_apple_mobleservie = Path.Combine(strcommform, "Apple\\Mobile Device Support\\MobileDevice.dll");
-                string str_apple_app_fiber = Path.Combine(strcommform, "Apple\\Apple Application Support\\CoreFoundation.dll");
-                System.Diagnostics.Trace.WriteLine("AppleMobileBackup Path is: " + str_apple_fiber);
-                System.Diagnostics.Trace.WriteLine("MobileDevice Path is: " + str_apple_mobleservie);
-                System.Diagnostics.Trace.WriteLine("CoreFoundation Path is: " + str_apple_app_fiber);
-                if (System.IO.File.Exists(str_apple_fiber) && System.IO.File.Exists(str_apple_mobleservie)
-                    &&System.IO.File.Exists(str_apple_app_fiber))
+                string mobileBackupDll = Path.Combine(commonProgramFiles, "Apple\\Mobile Device Support\\AppleMobileBackup_main.dll");
+                string mobileDeviceDll = Path.Combine(commonProgramFiles, "Apple\\Mobile Device Support\\MobileDevice.dll");
+                string coreFoundationDll = Path.Combine(commonProgramFiles, "Apple\\Apple Application Support\\CoreFoundation.dll");
+                System.Diagnostics.Trace.WriteLine("AppleMobileBackup Path is: " + mobileBackupDll);
+                System.Diagnostics.Trace.WriteLine("MobileDevice Path is: " + mobileDeviceDll);
+                System.Diagnostics.Trace.WriteLine("CoreFoundation Path is: " + coreFoundationDll);
+                if (System.IO.File.Exists(mobileBackupDll) && System.IO.File.Exists(mobileDeviceDll)
+                    &&System.IO.File.Exists(coreFoundationDll))
                 {
                     System.Diagnostics.Trace.WriteLine("PC iTunes MobileDevice  is Exist");
                     return true;
