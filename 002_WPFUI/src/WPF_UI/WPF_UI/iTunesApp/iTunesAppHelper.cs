@@ -457,26 +457,26 @@ namespace ZALRELIN.iTunesApp
         {
             try
             {
-                string[] allFile = Directory.GetDirectories(sPath);
+                string[] subDirPaths = Directory.GetDirectories(sPath);
                 if (!Directory.Exists(dPath))
                 {
                     Directory.CreateDirectory(dPath);
                 }
-                DirectoryInfo sDri = new DirectoryInfo(sPath);
-                DirectoryInfo[] directories = sDri.GetDirectories();
-                CopyFile(sDri, dPath);
+                DirectoryInfo srcDir = new DirectoryInfo(sPath);
+                DirectoryInfo[] directories = srcDir.GetDirectories();
+                CopyFiles(srcDir, dPath);
                 if (directories.Length > 0)
                 {
                     foreach (DirectoryInfo s in directories)
                     {
-                        string fu = s.FullName;
-                        string du = fu.Replace(sPath, dPath);
-                        if (!Directory.Exists(du))
+                        string subDirPath = s.FullName;
+                        string destSubDirPath = subDirPath.Replace(sPath, dPath);
+                        if (!Directory.Exists(destSubDirPath))
                         {
-                            Directory.CreateDirectory(du);
+                            Directory.CreateDirectory(destSubDirPath);
                         }
-                        CopyFile(s, du);
-                        CopyDirectory(fu, du);
+                        CopyFiles(s, destSubDirPath);
+                        CopyDirectory(subDirPath, destSubDirPath);
                     }
                 }
                 return true;
@@ -488,13 +488,13 @@ namespace ZALRELIN.iTunesApp
             }
         }
 
-        private static void CopyFile(DirectoryInfo path, string desPath)
+        private static void CopyFiles(DirectoryInfo dir, string desPath)
         {
-            string fullname = path.FullName;
-            foreach (FileInfo fi in path.GetFiles())
+            string fullname = dir.FullName;
+            foreach (FileInfo fi in dir.GetFiles())
             {
-                string desPath1 = fi.FullName.Replace(fullname, desPath);
-                fi.CopyTo(desPath1, true);
+                string destFile = fi.FullName.Replace(fullname, desPath);
+                fi.CopyTo(destFile, true);
             }
         }
 
