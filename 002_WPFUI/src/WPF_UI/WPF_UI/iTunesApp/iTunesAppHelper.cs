@@ -91,7 +91,7 @@ namespace ZALRELIN.iTunesApp
                     string srcMobilePath = string.Empty;
                     string srcServicePath = string.Empty;
 
-                    string destmobiledevicetem = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), iTunesMobileDeviceName);
+                    string destMobileDeviceDll = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), iTunesMobileDeviceName);
 
                     supportDllPath = System.IO.Path.Combine(itunesAppPath, @"VFS\ProgramFilesCommonX86\Apple\Apple Application Support");
                     if (!Directory.Exists(supportDllPath))
@@ -110,8 +110,8 @@ namespace ZALRELIN.iTunesApp
                     {
                         if (!string.IsNullOrEmpty(appSupportPath) && Directory.Exists(appSupportPath))
                         {
-                            string strMobile = System.IO.Path.GetDirectoryName(destmobiledevicetem);
-                            iTunesAppEvnPath = string.Format("{0};{1};", appSupportPath, strMobile);
+                            string mobileDeviceDir = System.IO.Path.GetDirectoryName(destMobileDeviceDll);
+                            iTunesAppEvnPath = string.Format("{0};{1};", appSupportPath, mobileDeviceDir);
                         }
                     }
 
@@ -150,7 +150,7 @@ namespace ZALRELIN.iTunesApp
             mobileDevicePath = appSupportPath;
             if (!string.IsNullOrEmpty(itunesAppPath) && Directory.Exists(itunesAppPath))
             {
-                string destmobiledevicetem = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), iTunesMobileDeviceName);
+                string destMobileDeviceDll = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), iTunesMobileDeviceName);
 
                 string srcSystem32Path = System.IO.Path.Combine(itunesAppPath, @"VFS\SystemX86");
 
@@ -206,8 +206,8 @@ namespace ZALRELIN.iTunesApp
                 if (copied && !string.IsNullOrEmpty(appSupportPath) && Directory.Exists(appSupportPath))
                 {
                     itunesServicePath = System.IO.Path.Combine(appSupportPath, "AppleMobileDeviceProcess.exe");
-                    string strMobile = System.IO.Path.GetDirectoryName(destmobiledevicetem);
-                    iTunesAppEvnPath = string.Format("{0};{1};", appSupportPath, strMobile);
+                    string mobileDeviceDir = System.IO.Path.GetDirectoryName(destMobileDeviceDll);
+                    iTunesAppEvnPath = string.Format("{0};{1};", appSupportPath, mobileDeviceDir);
                 }
             }
             return iTunesAppEvnPath;
