@@ -400,18 +400,18 @@ namespace ZALRELIN.iTunesApp
             {
                 Directory.CreateDirectory(appSupportPath);
             }
-            string serviceStroagePath = System.IO.Path.Combine(strMobileResourcePath, "AppleService");
-            if (!Directory.Exists(serviceStroagePath))
+            string serviceStoragePath = System.IO.Path.Combine(strMobileResourcePath, "AppleService");
+            if (!Directory.Exists(serviceStoragePath))
             {
-                Directory.CreateDirectory(serviceStroagePath);
+                Directory.CreateDirectory(serviceStoragePath);
             }
-            itunesServicePath = System.IO.Path.Combine(serviceStroagePath, "AppleMobileDeviceProcess.exe");
+            itunesServicePath = System.IO.Path.Combine(serviceStoragePath, "AppleMobileDeviceProcess.exe");
             if (!File.Exists(itunesServicePath))
             {
-                string ResourcePath = System.IO.Path.GetDirectoryName(itunesService);
-                if (Directory.Exists(ResourcePath))
+                string srcServiceDir = System.IO.Path.GetDirectoryName(itunesService);
+                if (Directory.Exists(srcServiceDir))
                 {
-                    ret &= CopyiTunesAppDir(ResourcePath, serviceStroagePath);
+                    ret &= CopyiTunesAppDir(srcServiceDir, serviceStoragePath);
                 }
                 string[] files = System.IO.Directory.GetFiles(itunesdir, "*.dll", System.IO.SearchOption.TopDirectoryOnly);
                 if (files != null && files.Length > 0)
@@ -419,14 +419,14 @@ namespace ZALRELIN.iTunesApp
                     foreach (string file in files)
                     {
                         string filename = System.IO.Path.GetFileName(file);
-                        string newFile = System.IO.Path.Combine(serviceStroagePath, filename);
+                        string newFile = System.IO.Path.Combine(serviceStoragePath, filename);
                         File.Copy(file, newFile, true);
                     }
                 }
-                string srcMobile = System.IO.Path.Combine(itunesdir, @"VFS\SystemX64");
-                if (Directory.Exists(srcMobile))
+                string srcSystem64Path = System.IO.Path.Combine(itunesdir, @"VFS\SystemX64");
+                if (Directory.Exists(srcSystem64Path))
                 {
-                    ret &= CopyiTunesAppDir(srcMobile, serviceStroagePath);
+                    ret &= CopyiTunesAppDir(srcSystem64Path, serviceStoragePath);
                 }
             }
             mobileDevicePath = appSupportPath;
