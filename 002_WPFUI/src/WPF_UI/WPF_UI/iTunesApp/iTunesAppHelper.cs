@@ -287,9 +287,9 @@ namespace ZALRELIN.iTunesApp
             if (Common.OSUtils.OSVersion == FriendlyOSVersion.Win10)
             {
                 string itunesdir = string.Empty;
-                string regedit = @"Software\RegisteredApplications";
+                string registeredAppsKey = @"Software\RegisteredApplications";
                 string containKey = "AppleInc.iTunes";
-                using (RegistryKey progkey = Registry.LocalMachine.OpenSubKey(regedit))
+                using (RegistryKey progkey = Registry.LocalMachine.OpenSubKey(registeredAppsKey))
                 {
                     itunesdir = GetValueFromRegKey(progkey, containKey);
                     if (progkey != null)
@@ -297,7 +297,7 @@ namespace ZALRELIN.iTunesApp
                 }
                 if (string.IsNullOrEmpty(itunesdir))
                 {
-                    using (RegistryKey progkey = Registry.CurrentUser.OpenSubKey(regedit))
+                    using (RegistryKey progkey = Registry.CurrentUser.OpenSubKey(registeredAppsKey))
                     {
                         itunesdir = GetValueFromRegKey(progkey, containKey);
                         if (progkey != null)
@@ -350,10 +350,10 @@ namespace ZALRELIN.iTunesApp
             {
                 if (!string.IsNullOrEmpty(processpath) && File.Exists(processpath)&&!IsiTunesAppServiceRunning())
                 {
-                    Process pprocess = Process.Start(processpath);
-                    if (pprocess.Id <= 0)
+                    Process process = Process.Start(processpath);
+                    if (process.Id <= 0)
                     {
-                        ret = pprocess.Start();
+                        ret = process.Start();
                     }
                     else
                     {
@@ -375,8 +375,8 @@ namespace ZALRELIN.iTunesApp
 
         private static bool IsiTunesAppServiceRunning()
         {
-            Process[] mypProcesses = Process.GetProcesses();
-            foreach (Process pro in mypProcesses)
+            Process[] processes = Process.GetProcesses();
+            foreach (Process pro in processes)
             {
                 if (pro.ProcessName.Equals("AppleMobileDeviceProcess", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -550,10 +550,10 @@ namespace ZALRELIN.iTunesApp
 
         static bool IsPCAppleService()
         {
-            Process[] mypProcesses = Process.GetProcesses();
-            if (mypProcesses != null && mypProcesses.Length > 0)
+            Process[] processes = Process.GetProcesses();
+            if (processes != null && processes.Length > 0)
             {
-                foreach (Process pro in mypProcesses)
+                foreach (Process pro in processes)
                 {
                     if (pro.ProcessName.Equals("AppleMobileDeviceService", StringComparison.InvariantCultureIgnoreCase))
                     {
