@@ -53,13 +53,13 @@ namespace DrFone.OnlineRating
                 }
                 string configName = "Customization.xml";
                 string binPath = Path.GetDirectoryName(Application.ExecutablePath);
-                string srccfg = Path.Combine(binPath, configName);
-                string cfg = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(binPath)), configName);
-                if (File.Exists(cfg))
+                string binCfg = Path.Combine(binPath, configName);
+                string sourceCfg = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(binPath)), configName);
+                if (File.Exists(sourceCfg))
                 {
-                    File.Copy(cfg, srccfg, true);
+                    File.Copy(sourceCfg, binCfg, true);
                 }
-                Syromex.CBS.CustomizeClient.Init(srccfg, currentLan);
+                Syromex.CBS.CustomizeClient.Init(binCfg, currentLan);
             }
             catch (Exception ex)
             {
