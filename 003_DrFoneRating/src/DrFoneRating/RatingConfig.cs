@@ -49,19 +49,19 @@ namespace DrFone.OnlineRating
                     RatingIniFileKey = "Default";
                 }
                 string name = string.Format("drfone_{0}_Rating.ini", RatingIniFileKey);
-                dir = Path.Combine(dir, name);
-                if (File.Exists(dir))
+                string iniPath = Path.Combine(dir, name);
+                if (File.Exists(iniPath))
                 {
                     try
                     {
-                        File.SetAttributes(dir, FileAttributes.Normal);
-                        IniConfig.ConvertToUnicode(dir);
+                        File.SetAttributes(iniPath, FileAttributes.Normal);
+                        IniConfig.ConvertToUnicode(iniPath);
                     }
                     catch
                     {
                     }
                 }
-                instance = new RatingConfig(dir);
+                instance = new RatingConfig(iniPath);
                 RatingSwitchHelper.Instance.Start();
             }
             return instance;
