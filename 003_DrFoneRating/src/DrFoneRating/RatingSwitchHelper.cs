@@ -35,10 +35,10 @@ namespace DrFone.OnlineRating
                 return;
             }
             isDownloading = true;
-            ThreadPool.QueueUserWorkItem(Do);
+            ThreadPool.QueueUserWorkItem(DownloadStarInfo);
         }
 
-        private void Do(object o)
+        private void DownloadStarInfo(object o)
         {
             Dictionary<int, StarItem> starInfo = new Dictionary<int, StarItem>();
             ResponseData data = new ResponseData();
