@@ -91,7 +91,7 @@ namespace ZALRELIN.iTunesApp
                     string srcMobilePath = string.Empty;
                     string srcServicePath = string.Empty;
 
-                    string destmobiledevicetem = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), iTunesMobileDeviceName);
+                    string destMobileDeviceDll = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), iTunesMobileDeviceName);
 
                     supportDllPath = System.IO.Path.Combine(itunesAppPath, @"VFS\ProgramFilesCommonX86\Apple\Apple Application Support");
                     if (!Directory.Exists(supportDllPath))
@@ -110,8 +110,8 @@ namespace ZALRELIN.iTunesApp
                     {
                         if (!string.IsNullOrEmpty(appSupportPath) && Directory.Exists(appSupportPath))
                         {
-                            string strMobile = System.IO.Path.GetDirectoryName(destmobiledevicetem);
-                            iTunesAppEvnPath = string.Format("{0};{1};", appSupportPath, strMobile);
+                            string mobileDeviceDir = System.IO.Path.GetDirectoryName(destMobileDeviceDll);
+                            iTunesAppEvnPath = string.Format("{0};{1};", appSupportPath, mobileDeviceDir);
                         }
                     }
 
@@ -150,7 +150,7 @@ namespace ZALRELIN.iTunesApp
             mobileDevicePath = appSupportPath;
             if (!string.IsNullOrEmpty(itunesAppPath) && Directory.Exists(itunesAppPath))
             {
-                string destmobiledevicetem = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), iTunesMobileDeviceName);
+                string destMobileDeviceDll = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), iTunesMobileDeviceName);
 
                 string srcSystem32Path = System.IO.Path.Combine(itunesAppPath, @"VFS\SystemX86");
 
@@ -181,23 +181,23 @@ namespace ZALRELIN.iTunesApp
                     Loger.WriteLine("srcMobile path: " + srcmobile, LogerLevel.Error);
                 }
 
-                string soursRourt = System.IO.Path.Combine(itunesAppPath, "CFNetwork.resources");
-                string destRourt = System.IO.Path.Combine(appSupportPath, "CFNetwork.resources");
-                if (!Directory.Exists(System.IO.Path.Combine(appSupportPath, "CFNetwork.resources")) && Directory.Exists(soursRourt))
+                string srcCFNetworkRes = System.IO.Path.Combine(itunesAppPath, "CFNetwork.resources");
+                string destCFNetworkRes = System.IO.Path.Combine(appSupportPath, "CFNetwork.resources");
+                if (!Directory.Exists(System.IO.Path.Combine(appSupportPath, "CFNetwork.resources")) && Directory.Exists(srcCFNetworkRes))
                 {
-                    copied &= CopyiTunesAppDir(soursRourt, destRourt);
+                    copied &= CopyiTunesAppDir(srcCFNetworkRes, destCFNetworkRes);
                 }
-                string soursRourt2 = System.IO.Path.Combine(itunesAppPath, "Foundation.resources");
-                string destRourt2 = System.IO.Path.Combine(appSupportPath, "Foundation.resources");
-                if (!Directory.Exists(destRourt2) && Directory.Exists(soursRourt2))
+                string srcFoundationRes = System.IO.Path.Combine(itunesAppPath, "Foundation.resources");
+                string destFoundationRes = System.IO.Path.Combine(appSupportPath, "Foundation.resources");
+                if (!Directory.Exists(destFoundationRes) && Directory.Exists(srcFoundationRes))
                 {
-                    copied &= CopyiTunesAppDir(soursRourt2, destRourt2);
+                    copied &= CopyiTunesAppDir(srcFoundationRes, destFoundationRes);
                 }
-                string soursRourt3 = System.IO.Path.Combine(itunesAppPath, "CoreFoundation.resources");
-                string destRourt3 = System.IO.Path.Combine(appSupportPath, "CoreFoundation.resources");
-                if (!Directory.Exists(System.IO.Path.Combine(appSupportPath, "CoreFoundation.resources")) && Directory.Exists(soursRourt3))
+                string srcCoreFoundationRes = System.IO.Path.Combine(itunesAppPath, "CoreFoundation.resources");
+                string destCoreFoundationRes = System.IO.Path.Combine(appSupportPath, "CoreFoundation.resources");
+                if (!Directory.Exists(System.IO.Path.Combine(appSupportPath, "CoreFoundation.resources")) && Directory.Exists(srcCoreFoundationRes))
                 {
-                    copied &= CopyiTunesAppDir(soursRourt3, destRourt3);
+                    copied &= CopyiTunesAppDir(srcCoreFoundationRes, destCoreFoundationRes);
                 }
 
 
@@ -206,8 +206,8 @@ namespace ZALRELIN.iTunesApp
                 if (copied && !string.IsNullOrEmpty(appSupportPath) && Directory.Exists(appSupportPath))
                 {
                     itunesServicePath = System.IO.Path.Combine(appSupportPath, "AppleMobileDeviceProcess.exe");
-                    string strMobile = System.IO.Path.GetDirectoryName(destmobiledevicetem);
-                    iTunesAppEvnPath = string.Format("{0};{1};", appSupportPath, strMobile);
+                    string mobileDeviceDir = System.IO.Path.GetDirectoryName(destMobileDeviceDll);
+                    iTunesAppEvnPath = string.Format("{0};{1};", appSupportPath, mobileDeviceDir);
                 }
             }
             return iTunesAppEvnPath;
@@ -287,9 +287,9 @@ namespace ZALRELIN.iTunesApp
             if (Common.OSUtils.OSVersion == FriendlyOSVersion.Win10)
             {
                 string itunesdir = string.Empty;
-                string regedit = @"Software\RegisteredApplications";
+                string registeredAppsKey = @"Software\RegisteredApplications";
                 string containKey = "AppleInc.iTunes";
-                using (RegistryKey progkey = Registry.LocalMachine.OpenSubKey(regedit))
+                using (RegistryKey progkey = Registry.LocalMachine.OpenSubKey(registeredAppsKey))
                 {
                     itunesdir = GetValueFromRegKey(progkey, containKey);
                     if (progkey != null)
@@ -297,7 +297,7 @@ namespace ZALRELIN.iTunesApp
                 }
                 if (string.IsNullOrEmpty(itunesdir))
                 {
-                    using (RegistryKey progkey = Registry.CurrentUser.OpenSubKey(regedit))
+                    using (RegistryKey progkey = Registry.CurrentUser.OpenSubKey(registeredAppsKey))
                     {
                         itunesdir = GetValueFromRegKey(progkey, containKey);
                         if (progkey != null)
@@ -350,10 +350,10 @@ namespace ZALRELIN.iTunesApp
             {
                 if (!string.IsNullOrEmpty(processpath) && File.Exists(processpath)&&!IsiTunesAppServiceRunning())
                 {
-                    Process pprocess = Process.Start(processpath);
-                    if (pprocess.Id <= 0)
+                    Process process = Process.Start(processpath);
+                    if (process.Id <= 0)
                     {
-                        ret = pprocess.Start();
+                        ret = process.Start();
                     }
                     else
                     {
@@ -375,8 +375,8 @@ namespace ZALRELIN.iTunesApp
 
         private static bool IsiTunesAppServiceRunning()
         {
-            Process[] mypProcesses = Process.GetProcesses();
-            foreach (Process pro in mypProcesses)
+            Process[] processes = Process.GetProcesses();
+            foreach (Process pro in processes)
             {
                 if (pro.ProcessName.Equals("AppleMobileDeviceProcess", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -400,18 +400,18 @@ namespace ZALRELIN.iTunesApp
             {
                 Directory.CreateDirectory(appSupportPath);
             }
-            string serviceStroagePath = System.IO.Path.Combine(strMobileResourcePath, "AppleService");
-            if (!Directory.Exists(serviceStroagePath))
+            string serviceStoragePath = System.IO.Path.Combine(strMobileResourcePath, "AppleService");
+            if (!Directory.Exists(serviceStoragePath))
             {
-                Directory.CreateDirectory(serviceStroagePath);
+                Directory.CreateDirectory(serviceStoragePath);
             }
-            itunesServicePath = System.IO.Path.Combine(serviceStroagePath, "AppleMobileDeviceProcess.exe");
+            itunesServicePath = System.IO.Path.Combine(serviceStoragePath, "AppleMobileDeviceProcess.exe");
             if (!File.Exists(itunesServicePath))
             {
-                string ResourcePath = System.IO.Path.GetDirectoryName(itunesService);
-                if (Directory.Exists(ResourcePath))
+                string srcServiceDir = System.IO.Path.GetDirectoryName(itunesService);
+                if (Directory.Exists(srcServiceDir))
                 {
-                    ret &= CopyiTunesAppDir(ResourcePath, serviceStroagePath);
+                    ret &= CopyiTunesAppDir(srcServiceDir, serviceStoragePath);
                 }
                 string[] files = System.IO.Directory.GetFiles(itunesdir, "*.dll", System.IO.SearchOption.TopDirectoryOnly);
                 if (files != null && files.Length > 0)
@@ -419,14 +419,14 @@ namespace ZALRELIN.iTunesApp
                     foreach (string file in files)
                     {
                         string filename = System.IO.Path.GetFileName(file);
-                        string newFile = System.IO.Path.Combine(serviceStroagePath, filename);
+                        string newFile = System.IO.Path.Combine(serviceStoragePath, filename);
                         File.Copy(file, newFile, true);
                     }
                 }
-                string srcMobile = System.IO.Path.Combine(itunesdir, @"VFS\SystemX64");
-                if (Directory.Exists(srcMobile))
+                string srcSystem64Path = System.IO.Path.Combine(itunesdir, @"VFS\SystemX64");
+                if (Directory.Exists(srcSystem64Path))
                 {
-                    ret &= CopyiTunesAppDir(srcMobile, serviceStroagePath);
+                    ret &= CopyiTunesAppDir(srcSystem64Path, serviceStoragePath);
                 }
             }
             mobileDevicePath = appSupportPath;
@@ -457,26 +457,26 @@ namespace ZALRELIN.iTunesApp
         {
             try
             {
-                string[] allFile = Directory.GetDirectories(sPath);
+                string[] subDirPaths = Directory.GetDirectories(sPath);
                 if (!Directory.Exists(dPath))
                 {
                     Directory.CreateDirectory(dPath);
                 }
-                DirectoryInfo sDri = new DirectoryInfo(sPath);
-                DirectoryInfo[] directories = sDri.GetDirectories();
-                CopyFile(sDri, dPath);
+                DirectoryInfo srcDir = new DirectoryInfo(sPath);
+                DirectoryInfo[] directories = srcDir.GetDirectories();
+                CopyFiles(srcDir, dPath);
                 if (directories.Length > 0)
                 {
                     foreach (DirectoryInfo s in directories)
                     {
-                        string fu = s.FullName;
-                        string du = fu.Replace(sPath, dPath);
-                        if (!Directory.Exists(du))
+                        string subDirPath = s.FullName;
+                        string destSubDirPath = subDirPath.Replace(sPath, dPath);
+                        if (!Directory.Exists(destSubDirPath))
                         {
-                            Directory.CreateDirectory(du);
+                            Directory.CreateDirectory(destSubDirPath);
                         }
-                        CopyFile(s, du);
-                        CopyDirectory(fu, du);
+                        CopyFiles(s, destSubDirPath);
+                        CopyDirectory(subDirPath, destSubDirPath);
                     }
                 }
                 return true;
@@ -488,13 +488,13 @@ namespace ZALRELIN.iTunesApp
             }
         }
 
-        private static void CopyFile(DirectoryInfo path, string desPath)
+        private static void CopyFiles(DirectoryInfo dir, string desPath)
         {
-            string fullname = path.FullName;
-            foreach (FileInfo fi in path.GetFiles())
+            string fullname = dir.FullName;
+            foreach (FileInfo fi in dir.GetFiles())
             {
-                string desPath1 = fi.FullName.Replace(fullname, desPath);
-                fi.CopyTo(desPath1, true);
+                string destFile = fi.FullName.Replace(fullname, desPath);
+                fi.CopyTo(destFile, true);
             }
         }
 
@@ -550,10 +550,10 @@ namespace ZALRELIN.iTunesApp
 
         static bool IsPCAppleService()
         {
-            Process[] mypProcesses = Process.GetProcesses();
-            if (mypProcesses != null && mypProcesses.Length > 0)
+            Process[] processes = Process.GetProcesses();
+            if (processes != null && processes.Length > 0)
             {
-                foreach (Process pro in mypProcesses)
+                foreach (Process pro in processes)
                 {
                     if (pro.ProcessName.Equals("AppleMobileDeviceService", StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -567,23 +567,23 @@ namespace ZALRELIN.iTunesApp
 
         static bool CheckPCAppleMobileServiceInstall()
         {
-            string strcommform = Environment.GetEnvironmentVariable("CommonProgramFiles");
+            string commonProgramFiles = Environment.GetEnvironmentVariable("CommonProgramFiles");
 
             if (OSUtils.IsPlatformX64())
             {
-                strcommform = Environment.GetEnvironmentVariable("CommonProgramFiles(x86)");
+                commonProgramFiles = Environment.GetEnvironmentVariable("CommonProgramFiles(x86)");
             }
 
-            if (!string.IsNullOrEmpty(strcommform))
+            if (!string.IsNullOrEmpty(commonProgramFiles))
             {
-                string str_apple_fiber = Path.Combine(strcommform, "Apple\\Mobile Device Support\\AppleMobileBackup_main.dll");
-                string str_apple_mobleservie = Path.Combine(strcommform, "Apple\\Mobile Device Support\\MobileDevice.dll");
-                string str_apple_app_fiber = Path.Combine(strcommform, "Apple\\Apple Application Support\\CoreFoundation.dll");
-                System.Diagnostics.Trace.WriteLine("AppleMobileBackup Path is: " + str_apple_fiber);
-                System.Diagnostics.Trace.WriteLine("MobileDevice Path is: " + str_apple_mobleservie);
-                System.Diagnostics.Trace.WriteLine("CoreFoundation Path is: " + str_apple_app_fiber);
-                if (System.IO.File.Exists(str_apple_fiber) && System.IO.File.Exists(str_apple_mobleservie)
-                    &&System.IO.File.Exists(str_apple_app_fiber))
+                string mobileBackupDll = Path.Combine(commonProgramFiles, "Apple\\Mobile Device Support\\AppleMobileBackup_main.dll");
+                string mobileDeviceDll = Path.Combine(commonProgramFiles, "Apple\\Mobile Device Support\\MobileDevice.dll");
+                string coreFoundationDll = Path.Combine(commonProgramFiles, "Apple\\Apple Application Support\\CoreFoundation.dll");
+                System.Diagnostics.Trace.WriteLine("AppleMobileBackup Path is: " + mobileBackupDll);
+                System.Diagnostics.Trace.WriteLine("MobileDevice Path is: " + mobileDeviceDll);
+                System.Diagnostics.Trace.WriteLine("CoreFoundation Path is: " + coreFoundationDll);
+                if (System.IO.File.Exists(mobileBackupDll) && System.IO.File.Exists(mobileDeviceDll)
+                    &&System.IO.File.Exists(coreFoundationDll))
                 {
                     System.Diagnostics.Trace.WriteLine("PC iTunes MobileDevice  is Exist");
                     return true;
